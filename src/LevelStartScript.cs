@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LevelStartScript : MonoBehaviour 
+{
+	
+	void Start () 
+	{
+		
+
+		GameGlobals.SetupLevel();
+
+	}
+}
