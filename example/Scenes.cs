@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using static SceneKit;
+
+// The scenes the scripts load, each built by a builder as its scene file would hold it.
+public static partial class Scenes {
+	// Commands that belong to the scenes' play, by their word.
+	private static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>();
+
+	public static void RegisterAll() {
+		EngineHost.RegisterScene("PreIntro", PreIntro);
+		EngineHost.RegisterScene("Intro", Intro);
+		RegisterMenus();
+		RegisterRace();
+		RegisterEndless();
+	}
+
+	static partial void RegisterMenus();
+	static partial void RegisterRace();
+	static partial void RegisterEndless();
+
+	// False when no scene knows the word.
+	public static bool Command(string word, string arg) {
+		Action<string> command;
+		if(!commands.TryGetValue(word, out command)) {
+			return false;
+		}
+		command(arg);
+		return true;
+	}
+
+	private static void PreIntro() {
+		GameObject setup = Root("Setup");
+		setup.AddComponent<TrafficRace3DSetup>();
+		setup.AddComponent<PreIntroHandler>();
+	}
+
+	// The intro animation's end calls OnAnimationComplete.
+	private static void Intro() {
+		GameObject gui = Root("UI Root (2D) - Intro");
+		IntroGUIHandler intro = gui.AddComponent<IntroGUIHandler>();
+		Add<UIPanel>(gui, "IntroPanel");
+		intro.Invoke("OnAnimationComplete", 2.0f);
+	}
+}
