@@ -38,7 +38,7 @@ public class AIDestroy : MonoBehaviour {
             if (playerCar != null && this.gameObject.tag != "AICar_Available")
             {
 
-                if(GameGlobals.gameType == GameGlobals.GameType.endless)
+                if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS)
                 {
                     float distanceZ = this.transform.position.z - playerCar.transform.position.z;
                     // Only the z gap counts in endless mode. A car more than 100 units behind the

@@ -31,7 +31,7 @@ public class AISpawnHandler : MonoBehaviour {
         // Seeds from the millisecond part of the clock only, so there are just 1000 possible
         // seeds.
         UnityEngine.Random.seed = (int)(DateTime.Now.Millisecond);
-        if(GameGlobals.gameType != GameGlobals.GameType.classic)
+        if(GameGlobals.gameType != GameTypes.GAMETYPE_TIMETRIAL)
         {
             Utils.DebugLog("GameMode: "+ GameGlobals.gameType + " will not use AI cars, destroying AISpawnHander");
             Destroy(this);

@@ -29,7 +29,7 @@ public class AISpawnHandlerEndless : MonoBehaviour {
 
     void Start () {
 
-        if (GameGlobals.gameType != GameGlobals.GameType.endless)
+        if (GameGlobals.gameType != GameTypes.GAMETYPE_ENDLESS)
         {
             Utils.DebugLog("GameMode: " + GameGlobals.gameType + " will not use AI cars endless cars, destroying this!");
             Destroy(this);

@@ -9,7 +9,7 @@ public class CarColliderChecker : MonoBehaviour
 	void Start () 
 	{
 		vehicleInput=GameObject.FindGameObjectWithTag("Player").GetComponent<VehicleStandardInputFK>();
-		if(GameGlobals.gameType==GameGlobalsGameType.NETWORK)
+		if(GameGlobals.gameType==GameTypes.GAMETYPE_MULTIPLAYER)
 		{
 			Destroy(this);
 		}

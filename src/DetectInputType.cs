@@ -17,12 +17,12 @@ public class DetectInputType : MonoBehaviour
 			bool doSave=false;
 			if(Input.touchCount>0)
 			{
-				GameGlobals.inputMode=GameGlobalsInputMode.INPUT_MODE_TOUCHSCREEN;
+				GameGlobals.inputMode=InputMode.TOUCH;
 				doSave=true;
 			}
 			else if(Input.GetMouseButton(0))
 			{
-				GameGlobals.inputMode=GameGlobalsInputMode.INPUT_MODE_MOUSE;
+				GameGlobals.inputMode=InputMode.KEYBOARD;
 				doSave=true;
 			}
 			if(doSave)

@@ -8,6 +8,7 @@ public class LevelStartScript : MonoBehaviour
 		
 
 		GameGlobals.SetupLevel();
+		GameGlobals.StartRace();
 
 	}
 }

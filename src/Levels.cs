@@ -79,7 +79,7 @@ public static class Levels {
 	
 	//***************************************** public static int GetUnlockedStars(string levelName, int thisRaceTime, int gameType) *****************************************
 	
-	public static int GetUnlockedStars(string levelName, int thisRaceTime, int gameType) {
+	public static int GetUnlockedStars(string levelName, int thisRaceTime = 0, int gameType = 0) {
 		int numberOfStarsUnlocked			= 0;
 
 		// Get timings from helper function

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Linq;
-using DG.Tweening;
 
 /// <summary>
 /// Main menu GUI handler.
@@ -375,6 +374,9 @@ public class MainMenuGUIHandler : MonoBehaviour {
 	/// Raises the driver close event.
 	/// </summary>
 	public void OnDriverClose() {
+		// The licence's name input saves "playerName"; the detected country goes with it.
+		if(GameGlobals.originalCountryCode.Length > 0) PlayerPrefs.SetString("CountryCode", GameGlobals.originalCountryCode);
+		PlayerPrefs.Save();
 		HideAllPanels ();
 		uiPanelMain.gameObject.SetActive(true);
 	}

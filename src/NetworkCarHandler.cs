@@ -43,7 +43,7 @@ public class NetworkCarHandler : Photon.MonoBehaviour
 		Utils.DebugLog("PhotonNetwork.sendRateOnSerialize= "+PhotonNetwork.sendRateOnSerialize);
 
 		Utils.DebugLog("GameGlobals.gameType is "+GameGlobals.gameType);
-		if(GameGlobals.gameType!=GameGlobalsGameType.NETWORK || Application.loadedLevelName == "MainMenu")
+		if(GameGlobals.gameType!=GameTypes.GAMETYPE_MULTIPLAYER || Application.loadedLevelName == "MainMenu")
 				
 		{
 			this.enabled=false;
@@ -102,7 +102,7 @@ public class NetworkCarHandler : Photon.MonoBehaviour
 		#region own car
 		if(photonView.isMine)
 		{
-			if(GameGlobals.gameType==GameGlobalsGameType.NETWORK && GameGlobals.levelState==GameGlobalsLevelState.FINISHED && !GameGlobals.isFinishedCommandSent)
+			if(GameGlobals.gameType==GameTypes.GAMETYPE_MULTIPLAYER && GameGlobals.levelState==GameGlobalsLevelState.FINISHED && !GameGlobals.isFinishedCommandSent)
 			{
 				photonView.RPC("FinishedRace",PhotonTargets.All,PlayerPrefs.GetString("playerUniqueID"));
 				GameGlobals.isFinishedCommandSent=true;

@@ -26,7 +26,7 @@ public class PlayerSpawnHandler : MonoBehaviour
 		GameObject playerCarObject=null;
 		spawnPosition=transform.position;
 
-		if(GameGlobals.gameType==GameGlobalsGameType.NETWORK)
+		if(GameGlobals.gameType==GameTypes.GAMETYPE_MULTIPLAYER)
 		{
 
 					

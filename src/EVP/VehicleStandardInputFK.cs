@@ -83,7 +83,7 @@ namespace EVP
             // and steering at last frame's value.
             switch (GameGlobals.inputMode)
             {
-                case GameGlobals.ControllerInput.Accelerometer:
+                case InputMode.TILT:
                     {
                             if (Input.touchCount > 0)
                             {
@@ -135,7 +135,7 @@ namespace EVP
                         
                         break;
                     }
-                case GameGlobals.ControllerInput.Touch:
+                case InputMode.TOUCH:
                     {
                         if (Input.touchCount > 0)
                             {
@@ -209,7 +209,7 @@ namespace EVP
                         
                         break;
                     }
-                case GameGlobals.ControllerInput.Keyboard:
+                case InputMode.KEYBOARD:
                     {
                         touchThrust = Mathf.Clamp01(-Input.GetAxis("Vertical"));
                         touchBrake = Mathf.Clamp01(Input.GetAxis("Vertical"));
@@ -272,7 +272,7 @@ namespace EVP
             // Custom games skip damage. Otherwise carDamage is mirrored into GameGlobals and
             // throttle is scaled by 1 - carDamage, clamped to 0..1. A carDamage of 0.3 leaves 70%
             // throttle, and 1 or more leaves none.
-            if (GameGlobals.gameType != GameGlobals.GameType.Custom)
+            if (GameGlobals.gameType != GameTypes.GAMETYPE_CUSTOM)
             {
                 GameGlobals.carDamage = carDamage;
                 float dmg = 1f - carDamage;
@@ -339,7 +339,7 @@ namespace EVP
 
             // This runs after all mapping, so outside the running state the vehicle is always held
             // with full brake and no throttle.
-            if (GameGlobals.levelState != GameGlobals.LevelState.Running)
+            if (GameGlobals.levelState != GameGlobalsLevelState.INGAME)
             {
                 throttleInput = 0;
                 brakeInput = 1;

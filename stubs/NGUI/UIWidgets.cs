@@ -46,7 +46,8 @@ public class UIInput : MonoBehaviour {
 		set {
 			mValue = value;
 			if (label != null) label.text = value;
-			if (!string.IsNullOrEmpty(savedAs)) PlayerPrefs.SetString(savedAs, value);
+			if (string.IsNullOrEmpty(savedAs)) return;
+			if (string.IsNullOrEmpty(value)) PlayerPrefs.DeleteKey(savedAs); else PlayerPrefs.SetString(savedAs, value);
 		}
 	}
 }
