@@ -75,6 +75,8 @@ public static class Achievements
     public static void CheckAchivementCompletedSinglePlayerRace()
     {
         numberOfSinglePlayerRacesCompleted++;
+        // Saved before the checks: AchivementCompleted reloads this counter from PlayerPrefs.
+        PlayerPrefs.SetInt("numberOfSinglePlayerRacesCompleted", numberOfSinglePlayerRacesCompleted);
 
         // The highest level is checked first, so one call gives at most one level, and passing a
         // level never goes back down.
@@ -93,8 +95,6 @@ public static class Achievements
             if (achivementLevel_DriverLicense != 1)
                 AchivementCompleted("Driver License", 1);
         }
-
-        PlayerPrefs.SetInt("numberOfSinglePlayerRacesCompleted", numberOfSinglePlayerRacesCompleted);
     }
 
     public static void CheckAchivementAnyRaceStart()
@@ -122,6 +122,8 @@ public static class Achievements
     public static void OnLocalNewRecord()
     {
         numberOfLocalRecordsSet++;
+        // Saved before the checks: AchivementCompleted reloads this counter from PlayerPrefs.
+        PlayerPrefs.SetInt("numberOfLocalRecordsSet", numberOfLocalRecordsSet);
 
         if (numberOfLocalRecordsSet >= 30)
         {
@@ -138,7 +140,5 @@ public static class Achievements
             if (achivementLevel_TimeBandit != 1)
                 AchivementCompleted("Time Bandit", 1);
         }
-
-        PlayerPrefs.SetInt("numberOfLocalRecordsSet", numberOfLocalRecordsSet);
     }
 }
