@@ -13,6 +13,7 @@ public static class TestKit {
 		EngineHost.Reset();
 		PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".txt");
 		Application.platform = RuntimePlatform.LinuxPlayer;
+		Application.dataPath = Path.GetTempPath();
 		output.Clear();
 		Host.output = output.Add;
 		Scenes.RegisterAll();
