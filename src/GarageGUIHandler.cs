@@ -226,6 +226,7 @@ public class GarageGUIHandler : MonoBehaviour {
 			PlayerPrefs.SetInt("coins",coins - carUnlockCost);
 			// Only the key's presence is checked for unlocking, not its value.
 			PlayerPrefs.SetInt(carNameFriendlyName + "_unlocked",1);
+			PlayerPrefs.SetString("SelectedCar",carNameFriendlyName);
 			uiWidgetUnlockControl.gameObject.SetActive(false);
 			gameObjectPaintTools.SetActive(true);
 			audioPayment.Play();

@@ -49,6 +49,14 @@ public class StoreHandler : MonoBehaviour, IStoreListener
 		Tapdaq.didFailToLoadInterstitial += Tapdaq_didFailToLoadInterstitial;
 	}
 
+	// The ad events outlive this scene, so a handler left behind would reward each later ad again.
+	void OnDestroy()
+	{
+		if(GoogleAdsHandler.interstitialAd != null) GoogleAdsHandler.interstitialAd.OnAdClosed -= HandleAdClosed;
+		Tapdaq.didCloseInterstitial -= Tapdaq_didCloseInterstitial;
+		Tapdaq.didClickInterstitial -= Tapdaq_didClickInterstitial;
+	}
+
 	void Update()
 	{
 		if(GameGlobals.isTapDAQAdAvailable && !uiButtonViewAd.gameObject.activeInHierarchy)
