@@ -40,6 +40,7 @@ public static partial class Scenes {
 	private static void Intro() {
 		GameObject gui = Root("UI Root (2D) - Intro");
 		IntroGUIHandler intro = gui.AddComponent<IntroGUIHandler>();
+		gui.AddComponent<DetectInputType>();
 		Add<UIPanel>(gui, "IntroPanel");
 		intro.Invoke("OnAnimationComplete", 2.0f);
 	}

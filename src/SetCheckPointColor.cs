@@ -18,9 +18,8 @@ public class SetCheckPointColor : MonoBehaviour
 	void Start ()
 	{
 		checkPointScript = gameObject.GetComponent<CheckPointScript>();
-		// Renderers come from the parent, so every sibling checkpoint mesh gets this checkpoint's
-		// colour.
-		meshRenderers = gameObject.transform.parent.GetComponentsInChildren<MeshRenderer>(); // Parent owns ALL CheckPoint Object 1, 2, 3..
+		// Only this checkpoint's own renderers: its siblings under the shared parent colour themselves.
+		meshRenderers = gameObject.GetComponentsInChildren<MeshRenderer>();
 	}
 	
 	// Update is called once per frame
