@@ -48,7 +48,7 @@ public static class Host {
 				output("Usage: wait <seconds>");
 				return true;
 			}
-			EngineHost.Run(seconds);
+			Wait(seconds);
 			break;
 		case "show":
 			Show();
@@ -62,6 +62,19 @@ public static class Host {
 			break;
 		}
 		return true;
+	}
+
+	// Online (connecting or connected to the relay) frames keep to real time, so the other player's messages arrive as they would.
+	public static void Wait(float seconds) {
+		DateTime due = DateTime.UtcNow;
+		for(float t = 0f; t < seconds - 1e-4f; t += EngineHost.frameTime) {
+			EngineHost.Frame();
+			due = PhotonNetwork.connected || PhotonNetwork.connecting ? due.AddSeconds(EngineHost.frameTime) : DateTime.UtcNow;
+			TimeSpan ahead = due - DateTime.UtcNow;
+			if(ahead > TimeSpan.Zero) {
+				System.Threading.Thread.Sleep(ahead);
+			}
+		}
 	}
 
 	// As NGUI's click: OnClick to the button's object, whose button runs the handlers its scene wires. A disabled button does nothing.
@@ -108,7 +121,9 @@ public static class Host {
 		} else if(button != null) {
 			text = "<" + t.name + ">" + (button.isEnabled ? string.Empty : " (disabled)");
 		} else if(sprite != null) {
-			text = t.name + " (" + sprite.spriteName + ")";
+			Color32 c = sprite.color;
+			string hex = c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
+			text = t.name + " (" + sprite.spriteName + ")" + (hex == "FFFFFF" ? string.Empty : " #" + hex);
 		}
 		if(text != null) {
 			output(new string(' ', depth * 2) + text);

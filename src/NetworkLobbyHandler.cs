@@ -387,10 +387,10 @@ public class NetworkLobbyHandler : Photon.MonoBehaviour {
 		playerCustomProps.Add("UniqueID", PlayerPrefs.GetString("playerUniqueID"));
 		playerCustomProps.Add("CarName", PlayerPrefs.GetString("SelectedCar"));
 
-		// The car colour is stored per car under "<car>_color". When none is stored, white is
-		// used.
+		// The car colour is stored per car under "<car>_color" as hex, which the other players'
+		// NetworkCarHandler reads. When none is stored, white is used.
 		string strCarColor=PlayerPrefs.GetString(PlayerPrefs.GetString("SelectedCar") + "_color");
-		if (strCarColor.Length == 0) {strCarColor=Utils.ConverToStringColorFormat(Color.white);	}
+		if (strCarColor.Length == 0) {strCarColor="FFFFFF";	}
 		playerCustomProps.Add("CarColor", strCarColor);
 
 		//add extra info to photonplayer
