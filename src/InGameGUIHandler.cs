@@ -534,6 +534,11 @@ public class InGameGUIHandler : MonoBehaviour {
 		else {
 			uiRankUp.SetActive(true);
 		}
+		// Stored once compared (not when fetched), so the next race is compared with this one.
+		if(newRank > 0) {
+			PlayerPrefs.SetInt("LastStoredRank_" + GameGlobals.gameAndLevelName, newRank);
+			PlayerPrefs.Save();
+		}
 	}
 	
 	public void CoinAnimationCompleted() {
@@ -619,8 +624,6 @@ public class InGameGUIHandler : MonoBehaviour {
 			}
 
 			Utils.DebugLog("newRank:" + newRank);
-			PlayerPrefs.SetInt("LastStoredRank_" + GameGlobals.gameAndLevelName, newRank);			
-			PlayerPrefs.Save();
 
 			uiLabelRank.text = "RANK: " + System.Convert.ToString(newRank);
 		}

@@ -22,17 +22,18 @@ namespace UnityEngine {
 			get { if (!serverRead) { server = Environment.GetEnvironmentVariable("GAME_SERVER"); serverRead = true; } return server; }
 			set { server = value; serverRead = true; }
 		}
-		volatile bool done;
+		readonly Task task;
 		public readonly string url;
 		public string text = "", error = "";
 		public byte[] bytes = new byte[0];
-		// Flips once the answer (or the failure) is in; a coroutine yielding this WWW resumes then.
-		public bool isDone { get { return done; } }
+		// Simulated frames outrun the network, so asking waits for the answer (or the failure): a coroutine yielding
+		// this WWW resumes on the next frame with it in.
+		public bool isDone { get { task.Wait(); return true; } }
 
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form) {
 			this.url = Redirect(url);
-			Task.Run(async () => {
+			task = Task.Run(async () => {
 				try {
 					HttpResponseMessage r = form == null ? await client.GetAsync(this.url) : await client.PostAsync(this.url, new FormUrlEncodedContent(form.fields));
 					bytes = await r.Content.ReadAsByteArrayAsync();
@@ -41,7 +42,6 @@ namespace UnityEngine {
 				} catch (Exception e) {
 					error = e is TaskCanceledException ? "Request timed out" : e.GetBaseException().Message;
 				}
-				done = true;
 			});
 		}
 		static string Redirect(string url) {
