@@ -19,8 +19,6 @@ public static partial class Scenes {
 	}
 
 	private static void MainMenu() {
-		// Also here, not only in PreIntro: the country look-up needs a scene that outlives its request; its guards keep the setup to once.
-		Root("Setup").AddComponent<TrafficRace3DSetup>();
 		GameObject camera = Root("Main Camera", "MainCamera");
 		camera.AddComponent<Camera>();
 		EVP.VehicleCameraControllerMainMenu orbit = camera.AddComponent<EVP.VehicleCameraControllerMainMenu>();
