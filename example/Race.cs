@@ -118,6 +118,7 @@ public static partial class Scenes {
 			GameObject prefab = new GameObject(name);
 			prefab.SetActive(false);
 			prefab.tag = "Player";
+			prefab.layer = CarLayer;
 			prefab.AddComponent<Rigidbody>();
 			prefab.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4.5f);
 			prefab.AddComponent<EVP.VehicleController>();

@@ -29,6 +29,7 @@ public class GarageTests : IDisposable {
 		Application.platform = platform;
 		WWW.serverOverride = "http://127.0.0.1:1";
 		Console.SetOut(console);
+		GameGlobals.GameSetup(); // as PreIntro's setup runs it before the menu
 		EngineHost.LoadScene("MainMenu");
 		TestKit.Play(wait);
 	}

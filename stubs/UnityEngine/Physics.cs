@@ -1,5 +1,6 @@
 // Stands in for the engine (UnityEngine): plain physics. Rigidbodies integrate velocity on the fixed step (no gravity, no collision
-// response); colliders are axis-aligned boxes; overlaps starting between a rigidbody's box and another box send the trigger/collision messages.
+// response); a rigidbody on wheel colliders is driven by them; colliders are axis-aligned boxes; overlaps starting between a rigidbody's
+// box and another box send the trigger/collision messages.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -51,11 +52,33 @@ namespace UnityEngine {
 			AddForce(f, mode);
 			AddTorque(Vector3.Cross(position - worldCenterOfMass, f), mode);
 		}
+		// Wheels grip: the speed along forward grows by the wheels' motor torque, falls toward 0 by their brake torque, sideways speed is
+		// lost, the car yaws by the steered wheels' angle over the wheelbase, and grounded wheels stop it sinking.
+		void Drive(float dt) {
+			WheelCollider[] wheels = GetComponentsInChildren<WheelCollider>();
+			if (wheels.Length == 0) return;
+			float push = 0f, brake = 0f, steer = 0f, front = float.MinValue, back = float.MaxValue;
+			int steered = 0;
+			bool grounded = false;
+			foreach (WheelCollider w in wheels) {
+				push += w.motorTorque / w.radius;
+				brake += Mathf.Abs(w.brakeTorque) / w.radius;
+				if (w.steerAngle != 0f) { steer += w.steerAngle; steered++; }
+				float z = transform.InverseTransformPoint(w.transform.position).z;
+				front = Mathf.Max(front, z); back = Mathf.Min(back, z);
+				grounded = grounded || w.GetGroundHit(out WheelHit hit);
+			}
+			float v = Mathf.MoveTowards(Vector3.Dot(velocity, transform.forward) + push / mass * dt, 0f, brake / mass * dt);
+			if (steered > 0) transform.rotation = Quaternion.AngleAxis(v * Mathf.Tan(steer / steered * Mathf.Deg2Rad) / Mathf.Max(front - back, 1f) * Mathf.Rad2Deg * dt, transform.up) * transform.rotation;
+			float fall = grounded ? Mathf.Max(velocity.y, 0f) : velocity.y;
+			velocity = transform.forward * v + Vector3.up * fall;
+		}
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
 		internal void Step(float dt) {
 			if (!isKinematic) {
 				velocity = (velocity + force * (dt / mass)) * Mathf.Clamp01(1f - drag * dt);
+				Drive(dt);
 				angularVelocity = (angularVelocity + torque * (dt / mass)) * Mathf.Clamp01(1f - angularDrag * dt);
 				transform.position = transform.position + velocity * dt;
 				if (angularVelocity.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * Mathf.Rad2Deg * dt, angularVelocity) * transform.rotation;
@@ -148,6 +171,8 @@ namespace UnityEngine {
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+		static List<Collider> stepping;
+		static List<Bounds> boxes;
 
 		// Colliders that take part: enabled, on active objects; wheels only touch the ground through GetGroundHit.
 		static List<Collider> Colliders() {
@@ -158,9 +183,13 @@ namespace UnityEngine {
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			Ray r = new Ray(ray.origin, ray.direction.normalized);
 			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Collider c in Colliders())
-				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.IntersectRay(r, out float d) && d >= 0f && d <= maxDistance)
+			List<Collider> cols = stepping ?? Colliders();
+			if (stepping != null && boxes == null) boxes = cols.Select(c => c.bounds).ToList();
+			for (int i = 0; i < cols.Count; i++) {
+				Collider c = cols[i];
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && (stepping != null ? boxes[i] : c.bounds).IntersectRay(r, out float d) && d >= 0f && d <= maxDistance)
 					hits.Add(new RaycastHit { collider = c, distance = d, point = r.origin + r.direction * d });
+			}
 			return hits.ToArray();
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
@@ -170,17 +199,20 @@ namespace UnityEngine {
 
 		internal static void Simulate(float dt) {
 			List<GameObject> live = GameObject.all.Where(g => g != null && g.activeInHierarchy).ToList();
-			foreach (Rigidbody r in live.SelectMany(g => g.GetComponents<Rigidbody>()).ToList()) r.Step(dt);
-			foreach (FixedJoint j in live.SelectMany(g => g.GetComponents<FixedJoint>()).ToList()) j.Step();
+			// No script runs while the bodies step, so the wheels' ground rays share one collider list with the boxes from the step's start.
 			List<Collider> cols = Colliders();
+			boxes = null;
+			stepping = cols;
+			try { foreach (Rigidbody r in live.SelectMany(g => g.GetComponents<Rigidbody>()).ToList()) r.Step(dt); } finally { stepping = null; }
+			foreach (FixedJoint j in live.SelectMany(g => g.GetComponents<FixedJoint>()).ToList()) j.Step();
 			List<Rigidbody> owners = cols.Select(c => c.attachedRigidbody).ToList();
-			List<Bounds> boxes = cols.Select(c => c.bounds).ToList();
+			boxes = cols.Select(c => c.bounds).ToList();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
 			for (int i = 0; i < cols.Count; i++) {
-				if (owners[i] == null) continue;
+				if ((object)owners[i] == null) continue;
 				for (int j = 0; j < cols.Count; j++) {
-					if (j == i || owners[j] == owners[i] || (owners[j] != null && j < i) || !boxes[i].Intersects(boxes[j])) continue;
+					if (j == i || (object)owners[j] == owners[i] || ((object)owners[j] != null && j < i) || !boxes[i].Intersects(boxes[j])) continue;
 					now.Add((cols[i], cols[j]));
 					if (!touching.Contains((cols[i], cols[j]))) entered.Add((cols[i], cols[j]));
 				}
