@@ -122,7 +122,7 @@ public static class Host {
 			text = "<" + t.name + ">" + (button.isEnabled ? string.Empty : " (disabled)");
 		} else if(sprite != null) {
 			Color32 c = sprite.color;
-			string hex = c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
+			string hex = c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + (c.a == 255 ? string.Empty : c.a.ToString("X2"));
 			text = t.name + " (" + sprite.spriteName + ")" + (hex == "FFFFFF" ? string.Empty : " #" + hex);
 		}
 		if(text != null) {
