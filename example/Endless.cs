@@ -19,13 +19,7 @@ public static partial class Scenes {
 
 	// Each road is an x with its driving direction; lanes lie around it.
 	private static void Endless(string level) {
-		// A straight road has no laps: the race checkpoints of the track do not apply.
-		Transform track = Track(level).transform;
-		for(int i = 0; i < track.childCount; i++) {
-			if(track.GetChild(i).name == "CheckPoints") {
-				track.GetChild(i).gameObject.SetActive(false);
-			}
-		}
+		Track(level);
 		float[] roads = level.Contains("3Lane") ? new[] { 0f } : level.Contains("2Lane") ? new[] { 6f, -2f } : new[] { 4f, 0f };
 		bool[] directions = level.Contains("3Lane") ? new[] { true } : new[] { true, false };
 
