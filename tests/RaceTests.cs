@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -109,7 +108,6 @@ public class RaceTests {
 		Assert.True(Active(Finished + "Stars/Star 3"));
 		Assert.Equal("3/24", Text(Finished + "Total Stars"));
 		Assert.True(Active(Finished + "Restart Controls/Next Level/Label"));
-		for(int i = 0; i < 200 && Text(Finished + "Rank") == "RANK:"; i++) { Thread.Sleep(10); EngineHost.Frame(); }
 		Assert.Equal("RANK: NO CONNECTION", Text(Finished + "Rank"));
 		TestKit.Play("click Next Level");
 		Assert.Equal("RaceTrackWide", GameGlobals.sceneToLoad);
