@@ -15,11 +15,11 @@ public static partial class Scenes {
 		garage.prezaCarObject = Car(cars, "EDY_Preza");
 		garage.porshCarObject = Car(cars, "EDY_Porsche");
 		garage.widowmakerCarObject = Car(cars, "EDY_SuperCar_MCP1");
-		garage.uiLabelCarName = Label<UILabel>(panel, "CarNameLabel", string.Empty);
+		garage.uiLabelCarName = Label(panel, "CarNameLabel", string.Empty);
 		Button(panel, "PreviousCarButton", garage.OnPreviousCar);
 		Button(panel, "NextCarButton", garage.OnNextCar);
 		garage.uiWidgetUnlockControl = Add<UIWidget>(panel, "UnlockControl");
-		garage.uiLabelUnlockCost = Label<UILabel>(garage.uiWidgetUnlockControl.gameObject, "UnlockCostLabel", string.Empty);
+		garage.uiLabelUnlockCost = Label(garage.uiWidgetUnlockControl.gameObject, "UnlockCostLabel", string.Empty);
 		Button(garage.uiWidgetUnlockControl.gameObject, "UnlockButton", garage.OnUnlockCar);
 		garage.uiWidgetViewAd = Add<UIWidget>(panel, "ViewAdWidget", false);
 		garage.tweenColorWidgetViewAd = Flash(garage.uiWidgetViewAd.gameObject);
@@ -28,11 +28,10 @@ public static partial class Scenes {
 		foreach(string hex in paintColors) {
 			Button(garage.gameObjectPaintTools, "Paint " + hex, () => garage.OnCarColorChange(hex));
 		}
-		garage.tweenColorNoMoney = Flash(Add<UISprite>(panel, "CoinIcon").gameObject);
-		garage.tweenColorNoMoney.GetComponent<UISprite>().spriteName = "Coin";
-		garage.audioSpray = Audio(panel, "AudioSpray");
-		garage.audioPayment = Audio(panel, "AudioPayment");
-		garage.audioNegative = Audio(panel, "AudioNegative");
+		garage.tweenColorNoMoney = Flash(Sprite(panel, "CoinIcon", "Coin").gameObject);
+		garage.audioSpray = Sound(panel, "AudioSpray");
+		garage.audioPayment = Sound(panel, "AudioPayment");
+		garage.audioNegative = Sound(panel, "AudioNegative");
 		// NGUI opens and closes the coins window by the buttons' own activate tweens; no script handler.
 		GameObject window = CoinsWindow(panel.transform.parent.gameObject);
 		Button(panel, "GetMoreCoinsButton", () => window.SetActive(true));
@@ -49,13 +48,13 @@ public static partial class Scenes {
 	static partial void Store(GameObject panel, MainMenuGUIHandler menu) {
 		// The handler stays on beside the panels: from load it sets up purchasing and the interstitial that the garage's view-ad uses.
 		StoreHandler store = Child(panel.transform.parent.gameObject, "StoreHandler").AddComponent<StoreHandler>();
-		store.uiLabelIAPPrice = Label<UILabel>(panel, "PriceLabel", string.Empty);
+		store.uiLabelIAPPrice = Label(panel, "PriceLabel", string.Empty);
 		store.uiLabelDebug = Add<UILabel>(panel, "DebugLabel", false);
 		store.uiButtonIAP = Button(panel, "BuyAllInclusiveButton", store.OnBuy).GetComponent<UIButton>();
 		store.uiButtonViewAd = Button(panel, "StoreViewAdButton", store.OnViewFullScreenAdClicked).GetComponent<UIButton>();
 		store.uiButtonViewAd.gameObject.SetActive(false);
 		store.uiWidgetViewAd = menu.garageGUIHandler.uiWidgetViewAd;
-		store.audioSourceCashReward = Audio(panel, "AudioCashReward");
+		store.audioSourceCashReward = Sound(panel, "AudioCashReward");
 	}
 
 	// The coins window ("WindowPanel - GetMoreCoins", the name its reward rows send to), closed at first.
@@ -63,20 +62,20 @@ public static partial class Scenes {
 		GameObject window = Child(parent, "WindowPanel - GetMoreCoins", false);
 		window.AddComponent<UIPanel>();
 		GetMoreCoinsHandler coins = window.AddComponent<GetMoreCoinsHandler>();
-		coins.uiLabelCoinsLeft = Label<UILabel>(window, "CoinsLeftLabel", string.Empty);
+		coins.uiLabelCoinsLeft = Label(window, "CoinsLeftLabel", string.Empty);
 		coins.uiWidgetCoinsWon = Add<UIWidget>(window, "CoinsWon", false);
-		Label<UILabel>(coins.uiWidgetCoinsWon.gameObject, "CoinsWonLabel", "+5");
+		Label(coins.uiWidgetCoinsWon.gameObject, "CoinsWonLabel", "+5");
 		coins.tweenPositionCoinsWon = coins.uiWidgetCoinsWon.gameObject.AddComponent<TweenPosition>();
 		coins.tweenPositionCoinsWon.to = new Vector3(0f, 100f, 0f);
 		coins.tweenPositionCoinsWon.enabled = false;
-		coins.audioCoinsWon = Audio(window, "AudioCoinsWon");
+		coins.audioCoinsWon = Sound(window, "AudioCoinsWon");
 		coins.musicAudioSource = GameObject.Find("Music Object").GetComponentInChildren<AudioSource>();
 		coins.uiGrid = Add<UIGrid>(window, "Grid");
-		coins.uiLabelNoRewardsAvailable = Label<UILabel>(window, "NoRewardsLabel", "No rewards available right now");
+		coins.uiLabelNoRewardsAvailable = Label(window, "NoRewardsLabel", "No rewards available right now");
 		GameObject row = new GameObject("RewardRow");
 		row.SetActive(false);
 		row.AddComponent<UIButton>();
-		row.AddComponent<GetMoreCoinsButtonCommunicationFix>().uiLabelReward = Label<UILabel>(row, "RewardNameLabel", string.Empty);
+		row.AddComponent<GetMoreCoinsButtonCommunicationFix>().uiLabelReward = Label(row, "RewardNameLabel", string.Empty);
 		Resources.Register("RewardRow", row);
 		coins.gameObjectRewardMission = row;
 		Button(window, "CloseCoinsButton", () => window.SetActive(false));
@@ -96,11 +95,5 @@ public static partial class Scenes {
 		tween.duration = 0.5f;
 		tween.enabled = false;
 		return tween;
-	}
-
-	static AudioSource Audio(GameObject parent, string name) {
-		AudioSource audio = Add<AudioSource>(parent, name);
-		audio.clip = new AudioClip(name, 1f);
-		return audio;
 	}
 }

@@ -29,7 +29,7 @@ public static partial class Scenes {
 		GameObject musicObject = Root("Music Object");
 		musicObject.AddComponent<MusicHandler>();
 		for(int i = 1; i <= 3; i++) {
-			Add<AudioSource>(musicObject, "Track" + i).clip = new AudioClip("MenuTrack" + i, 20f);
+			Sound(musicObject, "Track" + i, 20f);
 		}
 
 		GameObject gui = Root("UI Root (2D)");
@@ -39,14 +39,12 @@ public static partial class Scenes {
 		UIAtlas atlas = Add<UIAtlas>(gui, "Atlas");
 		atlas.spriteNames.AddRange(new[] { "Window75TransparentBG", "WindowSemiTransparentBG", "Achievement" });
 		menu.uiLabelDebug = Add<UILabel>(gui, "Debug", false);
-		menu.audioCheers = Add<AudioSource>(gui, "Cheers");
-		menu.audioCheers.clip = new AudioClip("Cheers", 2f);
+		menu.audioCheers = Sound(gui, "Cheers", 2f);
 		menu.vehicleControllerMainMenu = orbit;
 
-		menu.uiSpriteBackGround = Add<UISprite>(gui, "Window");
+		menu.uiSpriteBackGround = Sprite(gui, "Window", "Window75TransparentBG");
 		menu.uiSpriteBackGround.atlas = atlas;
-		menu.uiSpriteBackGround.spriteName = "Window75TransparentBG";
-		menu.uiLabelMainPanelHeader = Label<UILabel>(menu.uiSpriteBackGround.gameObject, "Header", "Main menu");
+		menu.uiLabelMainPanelHeader = Label(menu.uiSpriteBackGround.gameObject, "Header", "Main menu");
 
 		// The main panel stays under every other panel; HideAllPanels leaves it on.
 		GameObject main = Panel(gui, "MainPanel", true, out menu.uiPanelMain);
@@ -62,20 +60,20 @@ public static partial class Scenes {
 		menu.uiButtonReview.gameObject.SetActive(false);
 		Button(main, "Feedback", menu.OnFeedbackClicked);
 		Button(main, "Newsletter", menu.OnNewsletterSubscribe);
-		Label<UILabel>(main, "Coins", "0").gameObject.AddComponent<CoinCounter>();
-		Label<UILabel>(main, "Stars", "0/0").gameObject.AddComponent<StarCounter>();
+		Label(main, "Coins", "0").gameObject.AddComponent<CoinCounter>();
+		Label(main, "Stars", "0/0").gameObject.AddComponent<StarCounter>();
 		// Music on/off, through the game's settings handler (it finds "Music Object").
 		InGameSettingsHandler settings = Add<InGameSettingsHandler>(main, "Settings");
 		settings.uiPanelTouch = Add<UIPanel>(settings.gameObject, "TouchControls", false);
 		settings.uiPanelTouchNTilt = Add<UIPanel>(settings.gameObject, "TiltControls", false);
-		settings.uiLabelInputMode = Label<UILabel>(settings.gameObject, "InputMode", "");
-		settings.uiLabelMusic = Label<UILabel>(settings.gameObject, "MusicLabel", "");
+		settings.uiLabelInputMode = Label(settings.gameObject, "InputMode", "");
+		settings.uiLabelMusic = Label(settings.gameObject, "MusicLabel", "");
 		Button(settings.gameObject, "Music", settings.OnMusicOnOffClicked);
 
 		GameObject mode = Panel(gui, "SingleOrMultiplayerPanel", false, out menu.uiPanelSingleOrMultiplayer);
 		Button(mode, "Singleplayer", menu.OnSelectLevelOpen);
 		menu.uiButtonMultiplayer = Button(mode, "Multiplayer", menu.OnLobbyOpen).GetComponent<UIButton>();
-		menu.uiLabelButtonMultiplayer = Label<UILabel>(menu.uiButtonMultiplayer.gameObject, "Label", "Multiplayer");
+		menu.uiLabelButtonMultiplayer = Label(menu.uiButtonMultiplayer.gameObject, "Label", "Multiplayer");
 		Button(mode, "Back", menu.OnSelectGameModeClose);
 
 		// Each hook sets its panel's references; Fill then gives whatever is still unset a plain placeholder.
@@ -98,7 +96,7 @@ public static partial class Scenes {
 		menu.networkLobbyHandler = lobby.AddComponent<NetworkLobbyHandler>();
 		menu.networkLobbyHandler.uiPanelVS = Add<UIPanel>(lobby, "VSPanel", false);
 		menu.networkLobbyHandler.uiPanelLoading = Add<UIPanel>(lobby, "LoadingPanel", false);
-		menu.networkLobbyHandler.uiLabelConnectionStatusBig = Label<UILabel>(lobby, "ConnectionStatus", "");
+		menu.networkLobbyHandler.uiLabelConnectionStatusBig = Label(lobby, "ConnectionStatus", "");
 		Button(lobby, "Back", menu.OnLobbyClose);
 		Lobby(lobby, menu);
 		Fill(menu.networkLobbyHandler);
@@ -107,9 +105,8 @@ public static partial class Scenes {
 		foreach(string name in new[] { "Driver License", "Welcome Back", "Time Bandit" }) {
 			AchievementItemHandler item = Child(achievements, name).AddComponent<AchievementItemHandler>();
 			item.achievementName = name;
-			item.uiAchievementSprite = Add<UISprite>(item.gameObject, "Icon");
+			item.uiAchievementSprite = Sprite(item.gameObject, "Icon", "Achievement");
 			item.uiAchievementSprite.atlas = atlas;
-			item.uiAchievementSprite.spriteName = "Achievement";
 			Add<UILabel>(item.gameObject, "Name");
 		}
 		Button(achievements, "Back", menu.OnAchiementsClose);
@@ -122,12 +119,12 @@ public static partial class Scenes {
 		Button(driver, "OK", menu.OnDriverClose);
 
 		GameObject review = Panel(gui, "ReviewPanel", false, out menu.uiPanelReview);
-		Label<UILabel>(review, "Question", "Do you like the game? Please rate it!");
+		Label(review, "Question", "Do you like the game? Please rate it!");
 		Button(review, "Yes", menu.OnYesReview);
 		Button(review, "No", menu.OnNoReview);
 
 		GameObject update = Panel(gui, "UpdatePanel", false, out menu.uiPanelUpdate);
-		Label<UILabel>(update, "Message", "A new version is available!");
+		Label(update, "Message", "A new version is available!");
 		Button(update, "Update", menu.OnUpdate);
 		Button(update, "UpdateLater", menu.OnUpdateLater);
 
@@ -142,7 +139,7 @@ public static partial class Scenes {
 		// Found by name at Start (so it starts on) and hidden until a waiting opponent is seen.
 		GUIMultiplayerAlert challenge = gui.AddComponent<GUIMultiplayerAlert>();
 		GameObject alert = Panel(gui, "MultiplayerAlertPanel", true, out UIPanel _);
-		Label<UILabel>(alert, "Message", "A player is waiting for a race!");
+		Label(alert, "Message", "A player is waiting for a race!");
 		Button(alert, "Accept", challenge.OnAcceptChallenge);
 	}
 

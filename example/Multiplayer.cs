@@ -36,7 +36,7 @@ public static partial class Scenes {
 		UISprite[] slotFlags = new UISprite[6];
 		for(int i = 0; i < 6; i++) {
 			slots[i] = Child(vs, "Player" + (i + 1));
-			Label<UILabel>(slots[i], "Name", "OPEN SLOT");
+			Label(slots[i], "Name", "OPEN SLOT");
 			slotFlags[i] = Add<UISprite>(slots[i], "Flag", false);
 			slotFlags[i].atlas = flags;
 		}
@@ -46,8 +46,8 @@ public static partial class Scenes {
 		lobby.player4 = slots[3]; lobby.player4CountryFlag = slotFlags[3];
 		lobby.player5 = slots[4]; lobby.player5CountryFlag = slotFlags[4];
 		lobby.player6 = slots[5]; lobby.player6CountryFlag = slotFlags[5];
-		lobby.uiLabelCountDown = Label<UILabel>(vs, "CountDown", "");
-		Label<UILabel>(lobby.uiPanelLoading.gameObject, "Loading", "LOADING RACE...");
+		lobby.uiLabelCountDown = Label(vs, "CountDown", "");
+		Label(lobby.uiPanelLoading.gameObject, "Loading", "LOADING RACE...");
 		OnlineCars();
 		commands["cars"] = arg => ShowCars();
 	}

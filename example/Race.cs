@@ -46,7 +46,7 @@ public static partial class Scenes {
 			b.uiStarSprite2 = Add<UISprite>(b.uiWidgetUnLocked.gameObject, "Star 2");
 			b.uiStarSprite3 = Add<UISprite>(b.uiWidgetUnLocked.gameObject, "Star 3");
 			b.uiWidgetLocked = Add<UIWidget>(go, "Locked");
-			Add<UISprite>(b.uiWidgetLocked.gameObject, "Lock").spriteName = "Lock";
+			Sprite(b.uiWidgetLocked.gameObject, "Lock", "Lock");
 			b.uiLabelNumberOfStarsRequired = Add<UILabel>(b.uiWidgetLocked.gameObject, "Stars Required");
 		}
 	}
@@ -59,13 +59,13 @@ public static partial class Scenes {
 		loader.uiLabelTime1Star = Add<UILabel>(panel, "Time 1 Star");
 		loader.uiLabelTime2Star = Add<UILabel>(panel, "Time 2 Stars");
 		loader.uiLabelTime3Star = Add<UILabel>(panel, "Time 3 Stars");
-		loader.uiSprite1StarUnlocked = RaceSprite(panel, "Star 1", "StarNewFilled");
-		loader.uiSprite2StarUnlocked = RaceSprite(panel, "Star 2", "StarNewFilled");
-		loader.uiSprite3StarUnlocked = RaceSprite(panel, "Star 3", "StarNewFilled");
+		loader.uiSprite1StarUnlocked = Sprite(panel, "Star 1", "StarNewFilled");
+		loader.uiSprite2StarUnlocked = Sprite(panel, "Star 2", "StarNewFilled");
+		loader.uiSprite3StarUnlocked = Sprite(panel, "Star 3", "StarNewFilled");
 		GameObject start = Button(panel, "Start", loader.OnStartClicked);
 		loader.uiButtonStartLevel = start.GetComponent<UIButton>();
-		loader.uiLabelButtonLabel = Label<UILabel>(start, "Label", "LOADING");
-		loader.uiLabelAdWarning = Label<UILabel>(panel, "Ad Warning", "An ad will show before the race");
+		loader.uiLabelButtonLabel = Label(start, "Label", "LOADING");
+		loader.uiLabelAdWarning = Label(panel, "Ad Warning", "An ad will show before the race");
 		loader.storeHandlerInLoader = Add<StoreHandlerInLoader>(panel, "Store");
 		loader.storeHandlerInLoader.uiButtonRemoveAds = Add<UIButton>(loader.storeHandlerInLoader.gameObject, "Remove Ads", false);
 	}
@@ -102,7 +102,7 @@ public static partial class Scenes {
 		GameObject music = Root("Music Object");
 		music.AddComponent<MusicHandler>();
 		for(int i = 1; i <= 2; i++) {
-			Add<AudioSource>(music, "Race Track" + i).clip = new AudioClip("RaceTrack" + i, 60f);
+			Sound(music, "Race Track" + i, 60f);
 		}
 		Traffic(level, track);
 		return track;
@@ -150,25 +150,13 @@ public static partial class Scenes {
 		return script;
 	}
 
-	static UISprite RaceSprite(GameObject parent, string name, string sprite, bool active = true) {
-		UISprite s = Add<UISprite>(parent, name, active);
-		s.spriteName = sprite;
-		return s;
-	}
-
-	static AudioSource RaceSound(GameObject parent, string name, float length) {
-		AudioSource source = parent.AddComponent<AudioSource>();
-		source.clip = new AudioClip(name, length);
-		return source;
-	}
-
 	// An on-screen control the input script finds by name with a ray from the UI camera.
 	static void TouchControl(GameObject panel, string name, float x) {
 		GameObject control = Child(panel, "Control - " + name);
 		control.layer = LayerMask.NameToLayer("UI");
 		control.transform.localPosition = new Vector3(x, -0.6f, 10f);
 		control.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1f);
-		RaceSprite(control, "Icon", name);
+		Sprite(control, "Icon", name);
 	}
 
 	// "UI Root (2D) - In Game": HUD, touch controls, pause menu, settings, graphics, finish screens, hall of fame, tutorial and
@@ -181,7 +169,7 @@ public static partial class Scenes {
 		uiCamera.orthographic = true;
 		uiCamera.orthographicSize = 1f;
 		uiCamera.gameObject.AddComponent<UICamera>();
-		h.audioSourceSwosh = RaceSound(gui, "Swosh", 0.5f);
+		h.audioSourceSwosh = Sound(gui, "Swosh", 0.5f);
 		h.uiArrowGameObject = arrow;
 
 		GameObject hud = Panel(gui, "InGameHUDPanel", true, out h.uiPanelHUD);
@@ -195,7 +183,7 @@ public static partial class Scenes {
 		h.uiLabelPlayerPing = Add<UILabel>(hud, "Ping", false);
 		Button(hud, "Menu", h.OnMenuOpen);
 		Button(hud, "Camera", h.OnCameraClick);
-		h.uiRearViewGameObject = RaceSprite(hud, "Rear View", "RearView", false).gameObject;
+		h.uiRearViewGameObject = Sprite(hud, "Rear View", "RearView", false).gameObject;
 
 		GameObject menu = Panel(gui, "MenuPanel", false, out h.uiPanelMain);
 		Button(menu, "Resume", h.OnMenuClose);
@@ -223,28 +211,28 @@ public static partial class Scenes {
 		GameObject graphics = Panel(gui, "GraphicsPanel", false, out h.uiPanelGraphicsSettings);
 		InGameGraphicsSettingsHandler quality = graphics.AddComponent<InGameGraphicsSettingsHandler>();
 		quality.uiLabelQuality = Add<UILabel>(Button(graphics, "Quality", quality.OnChangeQuality), "Label");
-		quality.uiLabelFPSButton = Label<UILabel>(Button(graphics, "FPS", quality.UpdateDebug), "Label", "FPS: SHOW");
+		quality.uiLabelFPSButton = Label(Button(graphics, "FPS", quality.UpdateDebug), "Label", "FPS: SHOW");
 		Button(graphics, "Back", h.OnGraphicsSettingsClose);
 		quality.uiDebug = Child(gui, "FPS Debug", false);
-		Label<UILabel>(quality.uiDebug, "FPS", "FPS: 30");
+		Label(quality.uiDebug, "FPS", "FPS: 30");
 
 		// The finish panel's intro tween starts the coin animation; the coins' tween then starts the stars.
 		GameObject finished = Panel(gui, "FinishedPanel", false, out h.uiPanelFinished);
 		finished.AddComponent<TweenScale>().onFinished.Add(h.OnStartCoinAnimation);
 		h.uiLabelFinishedTime = Add<UILabel>(finished, "Time");
 		h.uiLabelBestTime = Add<UILabel>(finished, "Best Time");
-		h.uiLabelRank = Label<UILabel>(finished, "Rank", "RANK:");
+		h.uiLabelRank = Label(finished, "Rank", "RANK:");
 		h.uiRankUp = Child(finished, "Rank Up", false);
 		h.uiWidgetCoins = Add<UIWidget>(finished, "Coins", false);
 		h.uiWidgetCoins.gameObject.AddComponent<TweenScale>().onFinished.Add(h.CoinAnimationCompleted);
 		h.uiLabelNumberOfCoinsAwarded = Add<UILabel>(h.uiWidgetCoins.gameObject, "Coins Awarded");
 		h.uiWidgetAwardedStars = Add<UIWidget>(finished, "Stars", false);
-		h.sprite1Star = RaceSprite(h.uiWidgetAwardedStars.gameObject, "Star 1", "StarNewFilled", false);
-		h.sprite2Star = RaceSprite(h.uiWidgetAwardedStars.gameObject, "Star 2", "StarNewFilled", false);
-		h.sprite3Star = RaceSprite(h.uiWidgetAwardedStars.gameObject, "Star 3", "StarNewFilled", false);
-		h.audioSource1Star = RaceSound(h.sprite1Star.gameObject, "Star1", 1f);
-		h.audioSource2Star = RaceSound(h.sprite2Star.gameObject, "Star2", 1f);
-		h.audioSource3Star = RaceSound(h.sprite3Star.gameObject, "Star3", 1f);
+		h.sprite1Star = Sprite(h.uiWidgetAwardedStars.gameObject, "Star 1", "StarNewFilled", false);
+		h.sprite2Star = Sprite(h.uiWidgetAwardedStars.gameObject, "Star 2", "StarNewFilled", false);
+		h.sprite3Star = Sprite(h.uiWidgetAwardedStars.gameObject, "Star 3", "StarNewFilled", false);
+		h.audioSource1Star = Sound(h.sprite1Star.gameObject, "Star1", 1f);
+		h.audioSource2Star = Sound(h.sprite2Star.gameObject, "Star2", 1f);
+		h.audioSource3Star = Sound(h.sprite3Star.gameObject, "Star3", 1f);
 		h.uiLabelTotalCollectedStars = Add<UILabel>(finished, "Total Stars");
 		h.uiButtonHallOfFame = Button(finished, "Hall Of Fame", h.OnOpenHallOfFame).GetComponent<UIButton>();
 		h.uiButtonHallOfFame.gameObject.SetActive(false);
@@ -252,9 +240,9 @@ public static partial class Scenes {
 		GameObject controls = h.uiWidgetRestartControls.gameObject;
 		Button(controls, "Race Again", h.OnRestart);
 		h.uiButtonNextLevel = Button(controls, "Next Level", h.OnLoadNextLevel).GetComponent<UIButton>();
-		h.uiLabelNextLevel = Label<UILabel>(h.uiButtonNextLevel.gameObject, "Label", "NEXT LEVEL");
+		h.uiLabelNextLevel = Label(h.uiButtonNextLevel.gameObject, "Label", "NEXT LEVEL");
 		h.uiWidgetNextLevelLocked = Add<UIWidget>(h.uiButtonNextLevel.gameObject, "Locked", false);
-		RaceSprite(h.uiWidgetNextLevelLocked.gameObject, "Lock", "Lock");
+		Sprite(h.uiWidgetNextLevelLocked.gameObject, "Lock", "Lock");
 		h.uiLabelRequirementNextLevel = Add<UILabel>(h.uiWidgetNextLevelLocked.gameObject, "Stars Required");
 		Button(controls, "Main Menu", h.OnQuit);
 
@@ -262,9 +250,9 @@ public static partial class Scenes {
 		h.uiLabelWonLost_Multiplayer = Add<UILabel>(versus, "Won Lost");
 		h.uiLabelFinishedTime_Multiplayer = Add<UILabel>(versus, "Time");
 		h.uiLabelBestTime_Multiplayer = Add<UILabel>(versus, "Best Time");
-		h.uiLabelRank_Multiplayer = Label<UILabel>(versus, "Rank", "RANK:");
+		h.uiLabelRank_Multiplayer = Label(versus, "Rank", "RANK:");
 		h.uiRankUp_Multiplayer = Child(versus, "Rank Up", false);
-		h.uiSpriteOpponentFlag = RaceSprite(versus, "Opponent Flag", "se");
+		h.uiSpriteOpponentFlag = Sprite(versus, "Opponent Flag", "se");
 		h.uiSpriteOpponentFlag.atlas = Add<UIAtlas>(versus, "Flags");
 		h.uiSpriteOpponentFlag.atlas.spriteNames.AddRange(new[] { "se", "eu", "us", "gb", "de", "fr" });
 		h.uiButtonHallOfFame_MultiPlayer = Button(versus, "Hall Of Fame", h.OnOpenHallOfFame).GetComponent<UIButton>();
@@ -282,7 +270,7 @@ public static partial class Scenes {
 		foreach(string name in new[] { "NumberLabel", "NameLabel", "TimeLabel" }) {
 			Add<UILabel>(item, name);
 		}
-		RaceSprite(item, "Flag", "eu").atlas = h.uiSpriteOpponentFlag.atlas;
+		Sprite(item, "Flag", "eu").atlas = h.uiSpriteOpponentFlag.atlas;
 		Resources.Register("High Score Item", item);
 		hall.highScoreItemGameObject = item;
 		Button(fame, "Close", h.OnCloseHallOfFame);
@@ -292,19 +280,19 @@ public static partial class Scenes {
 		InGameTutorialGUIHandler steps = tutorial.AddComponent<InGameTutorialGUIHandler>();
 		steps.uiPanelTutorial = h.uiPanelTutorial;
 		steps.uiLabelTutorialText = Add<UILabel>(tutorial, "Tutorial Text");
-		steps.audioSourceCorrectAction = RaceSound(tutorial, "Correct", 0.5f);
-		steps.accelerateIcon = RaceSprite(tutorial, "Accelerate Icon", "Accelerate", false).gameObject;
-		steps.breakIcon = RaceSprite(tutorial, "Break Icon", "Break", false).gameObject;
-		steps.turnLeftIcon = RaceSprite(tutorial, "Left Icon", "Left", false).gameObject;
-		steps.turnRightIcon = RaceSprite(tutorial, "Right Icon", "Right", false).gameObject;
-		steps.pauseIcon = RaceSprite(tutorial, "Pause Icon", "Pause", false).gameObject;
+		steps.audioSourceCorrectAction = Sound(tutorial, "Correct", 0.5f);
+		steps.accelerateIcon = Sprite(tutorial, "Accelerate Icon", "Accelerate", false).gameObject;
+		steps.breakIcon = Sprite(tutorial, "Break Icon", "Break", false).gameObject;
+		steps.turnLeftIcon = Sprite(tutorial, "Left Icon", "Left", false).gameObject;
+		steps.turnRightIcon = Sprite(tutorial, "Right Icon", "Right", false).gameObject;
+		steps.pauseIcon = Sprite(tutorial, "Pause Icon", "Pause", false).gameObject;
 		Button(tutorial, "Skip Tutorial", steps.OnSkipTutorial);
 
 		// The alert slides in and out on its tween, whose end hides it.
 		InGameAchievementHandler alert = Child(gui, "Achievement Alert").AddComponent<InGameAchievementHandler>();
 		alert.achievementObjects = Child(alert.gameObject, "Achievement", false);
 		alert.nameOfAchievementUILabel = Add<UILabel>(alert.achievementObjects, "Achievement Name");
-		alert.achievementStandardIconUISprite = RaceSprite(alert.achievementObjects, "Achievement Star", "Achievement");
+		alert.achievementStandardIconUISprite = Sprite(alert.achievementObjects, "Achievement Star", "Achievement");
 		alert.achievementIconUISprite = Add<UISprite>(alert.achievementObjects, "Achievement Icon");
 		alert.tweenTransform = alert.achievementObjects.AddComponent<TweenTransform>();
 		alert.tweenTransform.duration = 3f;

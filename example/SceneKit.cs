@@ -24,10 +24,23 @@ public static class SceneKit {
 		return Child(parent, name, active).AddComponent<T>();
 	}
 
-	public static T Label<T>(GameObject parent, string name, string text) where T : UILabel {
-		T label = Add<T>(parent, name);
+	public static UILabel Label(GameObject parent, string name, string text) {
+		UILabel label = Add<UILabel>(parent, name);
 		label.text = text;
 		return label;
+	}
+
+	public static UISprite Sprite(GameObject parent, string name, string spriteName, bool active = true) {
+		UISprite sprite = Add<UISprite>(parent, name, active);
+		sprite.spriteName = spriteName;
+		return sprite;
+	}
+
+	// A sound of that length (it plays while the length lasts).
+	public static AudioSource Sound(GameObject parent, string name, float length = 1f) {
+		AudioSource sound = Add<AudioSource>(parent, name);
+		sound.clip = new AudioClip(name, length);
+		return sound;
 	}
 
 	// A button that calls the handler its scene wires, as NGUI's click list would.

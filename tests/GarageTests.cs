@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using DeltaDNA;
 using UnityEngine;
@@ -16,7 +15,7 @@ public class GarageTests : IDisposable {
 
 	// The menu as a returning player opens it; a restart keeps PlayerPrefs as a new run of the app would.
 	void Menu(int coins = 0, RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool restart = false, string wait = "wait 1.5", bool owner = false) {
-		if(restart) { PlayerPrefs.Save(); EngineHost.Reset(); Scenes.RegisterAll(); } else { TestKit.Fresh(); PlayerPrefs.SetInt("coins", coins); }
+		if(restart) { TestKit.Restart(); } else { TestKit.Fresh(); PlayerPrefs.SetInt("coins", coins); }
 		PlayerPrefs.SetString("playerName", "Ace");
 		GameGlobals.isGameSetupDone = GameGlobals.playerAcceptedMuliplayerChallenge = GameGlobals.isMainMenuMusicPaused = false;
 		GameGlobals.checkedForAlertThisSession = GameGlobals.checkedForUpdates = true;
@@ -34,22 +33,21 @@ public class GarageTests : IDisposable {
 		TestKit.Play(wait);
 	}
 
-	static string Show(params string[] lines) { return string.Join("\n", TestKit.Play(lines.Concat(new[] { "show" }).ToArray())); }
 	static int Coins { get { return PlayerPrefs.GetInt("coins"); } }
 
 	[Fact]
 	public void GarageCyclesTheCarsAndSelectsOnlyUsableOnesWhichSurviveARestart() {
 		Menu();
 		PlayerPrefs.SetInt("MAXI_unlocked", 1);
-		string screen = Show("click Garage", "click PreviousCarButton");
+		string screen = TestKit.Show("click Garage", "click PreviousCarButton");
 		Assert.Contains("CarNameLabel: THE WIDOWMAKER", screen);
 		Assert.Contains("UnlockCostLabel: 500", screen);
 		Assert.DoesNotContain("<Paint FE2712>", screen);
-		Assert.Contains("CarNameLabel: STOOGE", Show("click NextCarButton"));
-		screen = Show("click NextCarButton");
+		Assert.Contains("CarNameLabel: STOOGE", TestKit.Show("click NextCarButton"));
+		screen = TestKit.Show("click NextCarButton");
 		Assert.Contains("CarNameLabel: MAXI", screen);
 		Assert.Contains("<Paint FE2712>", screen);
-		Assert.Contains("CarNameLabel: BEAST", Show("click NextCarButton"));
+		Assert.Contains("CarNameLabel: BEAST", TestKit.Show("click NextCarButton"));
 		Assert.Equal("MAXI", PlayerPrefs.GetString("SelectedCar"));
 		Assert.Equal(new[] { "Car: EDY_MiniCooper colour FFFFFF" }, TestKit.Play("click Back", "car"));
 		Menu(restart: true);
@@ -61,13 +59,13 @@ public class GarageTests : IDisposable {
 	public void UnlockPaysTheCostAndRecordsItOrFlashesWithoutChange() {
 		Menu(250);
 		DDNA.Instance.RecordedEvents.Clear();
-		Assert.DoesNotContain("<UnlockButton>", Show("click Garage", "click NextCarButton", "click UnlockButton"));
+		Assert.DoesNotContain("<UnlockButton>", TestKit.Show("click Garage", "click NextCarButton", "click UnlockButton"));
 		Assert.Equal(150, Coins);
 		Assert.True(PlayerPrefs.HasKey("MAXI_unlocked"));
 		RecordedEvent e = Assert.Single(DDNA.Instance.RecordedEvents);
 		Assert.Equal("unlockCar", e.name);
 		Assert.Equal("MAXI", e.parameters["carName"]);
-		Assert.Contains("<UnlockButton>", Show("click NextCarButton", "click UnlockButton"));
+		Assert.Contains("<UnlockButton>", TestKit.Show("click NextCarButton", "click UnlockButton"));
 		Assert.True(Host.FindActive("AudioNegative").GetComponent<AudioSource>().isPlaying);
 		Assert.True(Host.FindActive("CoinIcon").GetComponent<TweenColor>().enabled);
 		Assert.Equal(150, Coins);
@@ -101,22 +99,22 @@ public class GarageTests : IDisposable {
 	[Fact]
 	public void TheStoreAnswersUnpaidAndOnlyATestsOwnPaymentMakesItOwned() {
 		Menu(platform: RuntimePlatform.Android);
-		Assert.Contains("PriceLabel: $1.99", Show("click Store"));
-		Assert.Contains("PriceLabel: $1.99", Show("click BuyAllInclusiveButton"));
+		Assert.Contains("PriceLabel: $1.99", TestKit.Show("click Store"));
+		Assert.Contains("PriceLabel: $1.99", TestKit.Show("click BuyAllInclusiveButton"));
 		Assert.Contains("payment for all_inclusive declined", console.ToString());
 		Assert.False(GameGlobals.isAllInclusiveIAPowned);
 		UnityPurchasing.TestPayNextPurchase();
-		Assert.Contains("PriceLabel: OWNED", Show("click BuyAllInclusiveButton"));
+		Assert.Contains("PriceLabel: OWNED", TestKit.Show("click BuyAllInclusiveButton"));
 		Assert.True(GameGlobals.isAllInclusiveIAPowned);
 		Menu(platform: RuntimePlatform.Android, restart: true);
-		Assert.Contains("PriceLabel: $1.99", Show("click Store"));
+		Assert.Contains("PriceLabel: $1.99", TestKit.Show("click Store"));
 		Assert.False(GameGlobals.isAllInclusiveIAPowned);
 	}
 
 	[Fact]
 	public void AViewedAdRewardsTwentyCoinsOnceButNotInTheSceneFirstSecond() {
 		Menu(wait: "wait 0.1");
-		Assert.Contains("<ViewAdButton>", Show("click Garage", "click NextCarButton"));
+		Assert.Contains("<ViewAdButton>", TestKit.Show("click Garage", "click NextCarButton"));
 		TestKit.Play("click ViewAdButton");
 		Assert.Equal(0, Coins);
 		// A second visit to the menu (as after a race) leaves the first visit's handler behind.
@@ -129,18 +127,18 @@ public class GarageTests : IDisposable {
 	[Fact]
 	public void CoinsWindowListsRewardsForPlatformAndAdAndARowPaysOnce() {
 		Menu();
-		string screen = Show("click Garage", "click GetMoreCoinsButton");
+		string screen = TestKit.Show("click Garage", "click GetMoreCoinsButton");
 		Assert.Contains("NoRewardsLabel: No rewards available right now", screen);
 		Assert.DoesNotContain("RewardNameLabel", screen);
 		OSCommunication.FullScreenAdAvailable();
-		screen = Show("wait 0.1");
+		screen = TestKit.Show("wait 0.1");
 		Assert.Contains("RewardNameLabel: VIEW AD", screen);
 		Assert.DoesNotContain("No rewards", screen);
 		Menu(10, RuntimePlatform.WindowsEditor);
-		screen = Show("click Garage", "click GetMoreCoinsButton");
+		screen = TestKit.Show("click Garage", "click GetMoreCoinsButton");
 		Assert.Contains("<RewardRow(Clone)>\n    RewardNameLabel: WRITE REVIEW", screen);
 		Assert.DoesNotContain("VIEW AD", screen);
-		Assert.Contains("<RewardRow(Clone)> (disabled)", Show("click RewardRow(Clone)"));
+		Assert.Contains("<RewardRow(Clone)> (disabled)", TestKit.Show("click RewardRow(Clone)"));
 		Assert.Equal(new[] { "RewardRow(Clone) is disabled" }, TestKit.Play("click RewardRow(Clone)"));
 		Assert.Equal(15, Coins);
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));

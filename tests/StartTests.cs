@@ -14,7 +14,7 @@ public class StartTests : IDisposable {
 
 	// A start of the game from PreIntro until the menu is up; a restart keeps PlayerPrefs as a new run of the app would.
 	void Start(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string name = "Ace", bool restart = false, string wait = "wait 3") {
-		if(restart) { PlayerPrefs.Save(); EngineHost.Reset(); Scenes.RegisterAll(); } else { TestKit.Fresh(); }
+		if(restart) { TestKit.Restart(); } else { TestKit.Fresh(); }
 		if(name != null) PlayerPrefs.SetString("playerName", name);
 		GameGlobals.isGameSetupDone = GameGlobals.analyticsStarted = GameGlobals.checkedForAlertThisSession = GameGlobals.checkedForUpdates = false;
 		GameGlobals.isMainMenuMusicPaused = GameGlobals.playerAcceptedMuliplayerChallenge = false;
@@ -27,7 +27,6 @@ public class StartTests : IDisposable {
 		TestKit.Play(wait);
 	}
 
-	static string Show(params string[] lines) { return string.Join("\n", TestKit.Play(lines.Concat(new[] { "show" }).ToArray())); }
 
 	[Fact]
 	public void StartUpGoesToTheMenuAndSetsUpOnceAndASecondStartKeepsTheIdAndCountsTwo() {
@@ -35,7 +34,7 @@ public class StartTests : IDisposable {
 		PlayerPrefs.SetInt("Time Bandit", 2);
 		Start(restart: true, wait: "wait 0.5");
 		Assert.Equal("Intro", Application.loadedLevelName);
-		Assert.Contains("Scene: MainMenu", Show("wait 2.5"));
+		Assert.Contains("Scene: MainMenu", TestKit.Show("wait 2.5"));
 		Assert.Single(console.ToString().Split('\n'), l => l.StartsWith("DDNA: started"));
 		string id = PlayerPrefs.GetString("playerUniqueID");
 		Assert.True(id.Length > 2 && PlayerPrefs.GetInt("numberOfTimesPlayed") == 1 && PlayerPrefs.GetInt("musicEnabled") == 1);
@@ -48,22 +47,22 @@ public class StartTests : IDisposable {
 	[Fact]
 	public void MenuPanelsOpenWithTheirHeaderAndEscapeStepsBack() {
 		Start();
-		string screen = Show("click Play");
+		string screen = TestKit.Show("click Play");
 		Assert.Contains("Header: Select game mode", screen);
 		Assert.Contains("[SingleOrMultiplayerPanel]", screen);
-		Assert.Contains("[SelectLevelPanel]", Show("click Singleplayer"));
-		Assert.Contains("[SingleOrMultiplayerPanel]", Show("press Escape"));
-		Assert.Contains("Header: Multiplayer", Show("click Multiplayer"));
-		Assert.Contains("[SingleOrMultiplayerPanel]", Show("press Escape"));
-		Assert.DoesNotContain("[SingleOrMultiplayerPanel]", Show("click Back"));
-		screen = Show("click Garage");
+		Assert.Contains("[SelectLevelPanel]", TestKit.Show("click Singleplayer"));
+		Assert.Contains("[SingleOrMultiplayerPanel]", TestKit.Show("press Escape"));
+		Assert.Contains("Header: Multiplayer", TestKit.Show("click Multiplayer"));
+		Assert.Contains("[SingleOrMultiplayerPanel]", TestKit.Show("press Escape"));
+		Assert.DoesNotContain("[SingleOrMultiplayerPanel]", TestKit.Show("click Back"));
+		screen = TestKit.Show("click Garage");
 		Assert.Contains("Window (WindowSemiTransparentBG)\n  Header: Garage", screen);
 		Assert.Contains("[GaragePanel]", screen);
-		Assert.DoesNotContain("[GaragePanel]", Show("press Escape"));
-		Assert.Contains("Header: Achievement", Show("click Achievements"));
-		Assert.Contains("[SetupDriverPanel]", Show("click Driver"));
-		Assert.DoesNotContain("[SetupDriverPanel]", Show("press Escape"));
-		Assert.Contains("Stars: 0/24", Show());
+		Assert.DoesNotContain("[GaragePanel]", TestKit.Show("press Escape"));
+		Assert.Contains("Header: Achievement", TestKit.Show("click Achievements"));
+		Assert.Contains("[SetupDriverPanel]", TestKit.Show("click Driver"));
+		Assert.DoesNotContain("[SetupDriverPanel]", TestKit.Show("press Escape"));
+		Assert.Contains("Stars: 0/24", TestKit.Show());
 		TestKit.Play("click Feedback", "click Newsletter");
 		Assert.Contains("OpenURL http://blog.studio.example/feedback/", console.ToString());
 		Assert.Contains("OpenURL http://eepurl.com/NEWSLETTER_ID", console.ToString());
@@ -72,17 +71,17 @@ public class StartTests : IDisposable {
 	[Fact]
 	public void FacebookGivesFiftyCoinsOnceThenMoreGamesAndTheStoreShowsOnlyOnListedPlatforms() {
 		Start();
-		Assert.DoesNotContain("<Store>", Show());
-		string screen = Show("click Facebook", "wait 5");
+		Assert.DoesNotContain("<Store>", TestKit.Show());
+		string screen = TestKit.Show("click Facebook", "wait 5");
 		Assert.Contains("Coins: 50", screen);
 		Assert.Contains("<MoreGames>", screen);
 		Assert.DoesNotContain("<Facebook>", screen);
-		Assert.Contains("Header: Try our other games!", Show("click MoreGames"));
+		Assert.Contains("Header: Try our other games!", TestKit.Show("click MoreGames"));
 		Start(RuntimePlatform.Android, restart: true);
-		screen = Show();
+		screen = TestKit.Show();
 		Assert.Contains("<Store>", screen);
 		Assert.DoesNotContain("<Facebook>", screen);
-		Assert.Contains("Header: Store", Show("click Store"));
+		Assert.Contains("Header: Store", TestKit.Show("click Store"));
 		Assert.Equal(50, PlayerPrefs.GetInt("coins"));
 	}
 
@@ -91,12 +90,12 @@ public class StartTests : IDisposable {
 		Start(RuntimePlatform.WSAPlayerX64);
 		PlayerPrefs.SetInt("facebookRewardClaimed", 1);
 		Start(RuntimePlatform.WSAPlayerX64, restart: true);
-		Assert.Contains("Header: Rate Game?", Show("click Review"));
-		Assert.DoesNotContain("[ReviewPanel]", Show("click Yes"));
+		Assert.Contains("Header: Rate Game?", TestKit.Show("click Review"));
+		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("click Yes"));
 		Assert.Contains("[AndroidJava] android.net.Uri.parse(market://details?id=com.example.TrafficRace3D2)", console.ToString());
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 		Start(RuntimePlatform.WSAPlayerX64, restart: true);
-		Assert.Contains("<MoreGames>", Show());
+		Assert.Contains("<MoreGames>", TestKit.Show());
 	}
 
 	[Fact]
@@ -104,24 +103,24 @@ public class StartTests : IDisposable {
 		Start(RuntimePlatform.Android);
 		GameGlobals.numberOfRacesCompletedThisSession = 2;
 		EngineHost.LoadScene("MainMenu");
-		Assert.Contains("[ReviewPanel]", Show("wait 0.1"));
-		Assert.DoesNotContain("[ReviewPanel]", Show("click No"));
+		Assert.Contains("[ReviewPanel]", TestKit.Show("wait 0.1"));
+		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("click No"));
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 		EngineHost.LoadScene("MainMenu");
-		Assert.DoesNotContain("[ReviewPanel]", Show("wait 0.1"));
+		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("wait 0.1"));
 	}
 
 	[Fact]
 	public void WithNoNameTheLicenceOpensFirstAndKeepsTheNameWithTheCountry() {
 		Start(name: null);
-		Assert.Contains("Header: Driver License", Show());
+		Assert.Contains("Header: Driver License", TestKit.Show());
 		TestKit.Play("type Name Speedy");
 		for(int i = 0; i < 200 && GameGlobals.originalCountryCode.Length == 0; i++) { System.Threading.Thread.Sleep(10); EngineHost.Frame(); }
-		Assert.DoesNotContain("[SetupDriverPanel]", Show("click OK"));
+		Assert.DoesNotContain("[SetupDriverPanel]", TestKit.Show("click OK"));
 		Assert.Equal("Speedy", PlayerPrefs.GetString("playerName"));
 		Assert.Equal("us", PlayerPrefs.GetString("CountryCode"));	// a failed look-up counts as "us"
 		Start(name: null, restart: true);
-		Assert.DoesNotContain("[SetupDriverPanel]", Show());
+		Assert.DoesNotContain("[SetupDriverPanel]", TestKit.Show());
 	}
 
 	[Fact]
@@ -129,7 +128,7 @@ public class StartTests : IDisposable {
 		TestKit.Fresh();
 		PlayerPrefs.SetInt("Driver License", 1); PlayerPrefs.SetInt("Welcome Back", 2); PlayerPrefs.SetInt("Time Bandit", 3);
 		Start(restart: true);
-		Assert.Contains("Icon (Achievement) #FF0000\n  Name: Driver License\n  Icon (Achievement) #F0FF00\n  Name: Welcome Back\n  Icon (Achievement) #13FF00", Show("click Achievements"));
+		Assert.Contains("Icon (Achievement) #FF0000\n  Name: Driver License\n  Icon (Achievement) #F0FF00\n  Name: Welcome Back\n  Icon (Achievement) #13FF00", TestKit.Show("click Achievements"));
 	}
 
 	[Fact]
@@ -139,7 +138,7 @@ public class StartTests : IDisposable {
 		Assert.Contains("OpenURL https://www.microsoft.com/en-us/store/apps/boiiing/", console.ToString());
 		Assert.Contains("OpenURL https://www.microsoft.com/en-us/store/games/aster-maze-free/", console.ToString());
 		Start(RuntimePlatform.Android, restart: true);
-		string screen = Show("click MoreGames");
+		string screen = TestKit.Show("click MoreGames");
 		Assert.DoesNotContain("<Boiiing>", screen);
 		Assert.Contains("<SuperBounceBallMaze>", screen);
 		TestKit.Play("click AsterMaze");

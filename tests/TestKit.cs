@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,18 @@ public static class TestKit {
 		output.Clear();
 		Host.output = output.Add;
 		Scenes.RegisterAll();
+	}
+
+	// A new run of the app: PlayerPrefs kept, the engine and scenes fresh.
+	public static void Restart() {
+		PlayerPrefs.Save();
+		EngineHost.Reset();
+		Scenes.RegisterAll();
+	}
+
+	// Runs the commands, then "show"; returns all they printed as one text.
+	public static string Show(params string[] lines) {
+		return string.Join("\n", Play(lines.Concat(new[] { "show" }).ToArray()));
 	}
 
 	// Runs each command as typed at the example's start; returns what they printed.
