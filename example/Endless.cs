@@ -46,12 +46,15 @@ public static partial class Scenes {
 		traffic.aiCarsToUse = new[] { AICar("AI_Sedan"), AICar("AI_Truck"), AICar("AI_Van") };
 	}
 
-	// Prints the player's car and each car on the road (traffic and opponent): place, heading and speed.
+	// Prints the player's car, the online opponents' cars (with their owners) and each car on the road (traffic and opponent): place,
+	// heading and speed.
 	private static void Traffic() {
-		foreach(GameObject car in GameObject.FindGameObjectsWithTag("Player").Concat(GameObject.FindGameObjectsWithTag("AICar"))) {
+		foreach(GameObject car in new[] { "Player", "NetworkCar", "AICar" }.SelectMany(GameObject.FindGameObjectsWithTag)) {
 			Vector3 p = car.transform.position;
 			Rigidbody body = car.GetComponent<Rigidbody>();
-			Host.output(string.Format(CultureInfo.InvariantCulture, "{0}: at {1:F0},{2:F0} heading {3:F0} speed {4:F0} km/h", car.name, p.x, p.z,
+			PhotonView view = car.GetComponent<PhotonView>();
+			string owner = view != null && view.owner != null ? " of " + view.owner.name : string.Empty;
+			Host.output(string.Format(CultureInfo.InvariantCulture, "{0}{1}: at {2:F0},{3:F0} heading {4:F0} speed {5:F0} km/h", car.name, owner, p.x, p.z,
 				car.transform.eulerAngles.y, body == null ? 0 : body.velocity.magnitude * 3.6f));
 		}
 	}

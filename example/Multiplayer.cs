@@ -49,17 +49,6 @@ public static partial class Scenes {
 		lobby.uiLabelCountDown = Label(vs, "CountDown", "");
 		Label(lobby.uiPanelLoading.gameObject, "Loading", "LOADING RACE...");
 		OnlineCars();
-		commands["cars"] = arg => ShowCars();
-	}
-
-	// The player's car and the opponents' copies with their owners and places.
-	static void ShowCars() {
-		foreach(PhotonView view in Object.FindObjectsOfType<PhotonView>()) {
-			if(view.owner != null) {
-				Vector3 p = view.transform.position;
-				Host.output(view.tag + " of " + view.owner.name + " at " + p.x.ToString("F1") + ", " + p.y.ToString("F1") + ", " + p.z.ToString("F1"));
-			}
-		}
 	}
 
 	// The car prefabs get what an opponent's copy uses: wheels to turn and the name tag prefab (name, flag) for the HUD.
