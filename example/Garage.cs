@@ -38,8 +38,7 @@ public static partial class Scenes {
 		commands["car"] = arg => {
 			for(int i = 0; garage != null && i < garage.carObjects.size; i++) {
 				if(garage.carObjects[i].activeSelf) {
-					Color32 c = garage.carObjects[i].GetComponent<CarColorFK>().carRenderer.materials[0].color;
-					Host.output("Car: " + garage.carObjects[i].name + " colour " + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2"));
+					Host.output("Car: " + garage.carObjects[i].name + " colour " + Host.Hex(garage.carObjects[i].GetComponent<CarColorFK>().carRenderer.materials[0].color));
 				}
 			}
 		};

@@ -106,6 +106,11 @@ public static class Host {
 		}
 	}
 
+	// A colour as RRGGBB, with AA after it when not opaque.
+	public static string Hex(Color32 c) {
+		return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + (c.a == 255 ? string.Empty : c.a.ToString("X2"));
+	}
+
 	private static void Show(Transform t, int depth) {
 		if(!t.gameObject.activeSelf) {
 			return;
@@ -121,8 +126,7 @@ public static class Host {
 		} else if(button != null) {
 			text = "<" + t.name + ">" + (button.isEnabled ? string.Empty : " (disabled)");
 		} else if(sprite != null) {
-			Color32 c = sprite.color;
-			string hex = c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + (c.a == 255 ? string.Empty : c.a.ToString("X2"));
+			string hex = Hex(sprite.color);
 			text = t.name + " (" + sprite.spriteName + ")" + (hex == "FFFFFF" ? string.Empty : " #" + hex);
 		}
 		if(text != null) {
