@@ -52,7 +52,8 @@ public class RaceTests {
 		Assert.Contains("Level Button 3 is disabled", TestKit.Play("click Level Button 3"));
 		TestKit.Play("click Page Button");
 		Assert.False(Active(button + "0"));
-		TestKit.Play("click Page Button", "click Level Button 1");
+		// The loading screen has started before the next click: START waits for the track.
+		Assert.Contains("Start is disabled", TestKit.Play("click Page Button", "click Level Button 1", "click Start"));
 		Assert.Equal("LoadingScreen", Application.loadedLevelName);
 		Assert.Equal("RaceTrackWide", GameGlobals.sceneToLoad);
 		Assert.Equal(0, GameGlobals.gameType);
@@ -111,6 +112,19 @@ public class RaceTests {
 		Assert.Equal("RANK: NO CONNECTION", Text(Finished + "Rank"));
 		TestKit.Play("click Next Level");
 		Assert.Equal("RaceTrackWide", GameGlobals.sceneToLoad);
+	}
+
+	[Fact]
+	public void ACarSpawnedOntoAnObstacleHasStartedWhenTheHitReachesIt() {
+		Fresh();
+		GameObject wreck = new GameObject("Wreck");
+		wreck.tag = "Obstacle";
+		wreck.transform.position = new Vector3(0f, 0f, -15f);
+		wreck.AddComponent<BoxCollider>();
+		Object.DontDestroyOnLoad(wreck);
+		TestKit.Play("wait 2.1");
+		Load("RaceTrackWide");
+		Assert.Equal(0.3f, GameGlobals.playerCar.GetComponent<EVP.VehicleStandardInputFK>().carDamage, 3);
 	}
 
 	[Fact]

@@ -19,7 +19,7 @@ namespace UnityEngine {
 			return false;
 		}
 
-		// Objects the builder makes wake (Awake, OnEnable) after it returns, as when the engine loads a scene.
+		// Objects the builder makes wake (Awake, OnEnable) after it returns and start before the next input, as when the engine loads a scene.
 		public static void LoadScene(string name) {
 			if (!Known(name)) return;
 			foreach (GameObject g in GameObject.all.ToArray()) if ((object)g.transform.parentT == null && !g.keep) g.Kill();
@@ -31,6 +31,7 @@ namespace UnityEngine {
 				MonoBehaviour.deferred = null;
 				foreach (MonoBehaviour m in woken) m.Refresh();
 			}
+			MonoBehaviour.RunStarts();
 		}
 
 		public static void Frame() {
@@ -38,10 +39,12 @@ namespace UnityEngine {
 			float dt = frameTime * Time.timeScale;
 			Time.unscaledTime += frameTime;
 			Time.time += dt;
-			MonoBehaviour.RunStarts();
+			// Every object starts before its first FixedUpdate, physics step or collision message.
 			for (fixedAccumulator += dt; fixedAccumulator >= Time.fixedDeltaTime; fixedAccumulator -= Time.fixedDeltaTime) {
 				Time.deltaTime = Time.fixedDeltaTime;
+				MonoBehaviour.RunStarts();
 				MonoBehaviour.Broadcast("FixedUpdate");
+				MonoBehaviour.RunStarts();
 				Physics.Simulate(Time.fixedDeltaTime);
 			}
 			Time.deltaTime = dt;

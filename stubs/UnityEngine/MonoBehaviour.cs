@@ -74,8 +74,12 @@ namespace UnityEngine {
 
 		// Player loop steps, driven by EngineHost.Frame.
 		internal static void Broadcast(string message) { foreach (MonoBehaviour m in behaviours.ToArray()) if (m.started && m.Live) Call(m, message); }
+		// Objects made by a Start start too, in the same pass.
 		internal static void RunStarts() {
-			foreach (MonoBehaviour m in behaviours.ToArray()) if (!m.started && m.Live) { m.started = true; Call(m, "Start"); }
+			for (bool more = true; more;) {
+				more = false;
+				foreach (MonoBehaviour m in behaviours.ToArray()) if (!m.started && m.Live) { m.started = more = true; Call(m, "Start"); }
+			}
 		}
 		internal static void RunInvokes() {
 			foreach (Invocation i in invokes.ToArray()) {
