@@ -92,10 +92,14 @@ public class EndlessTests {
 		TestKit.Play("wait 12");
 		Assert.All(cars, c => Assert.True((c.transform.position - from[System.Array.IndexOf(cars, c)]).magnitude > 10f));
 		Assert.Contains(cars, c => c.GetComponent<AI_BasicCar>().speed > 15f);
-		// Cars beyond the track's maximum distance go back to the pool.
+		// Cars beyond the track's maximum distance go back to the pool; recycled onto a waypoint, they drive on from there.
+		float maxDistance = GameGlobals.aiMaxDistanceSqr;
 		GameGlobals.aiMaxDistanceSqr = 1f;
 		TestKit.Play("wait 2.5");
 		Assert.Contains(cars, c => c.tag == "AICar_Available" && !c.activeSelf);
+		GameGlobals.aiMaxDistanceSqr = maxDistance;
+		TestKit.Play("wait 5");
+		Assert.DoesNotContain("NaN", string.Join("\n", TestKit.Play("traffic")));
 	}
 
 	[Fact]

@@ -113,7 +113,12 @@ namespace UnityEngine {
 
 	// Holds what the scripts set; touches the ground when a ray down the wheel's up axis meets another object's box within radius + suspension.
 	public class WheelCollider : Collider {
-		public float motorTorque, brakeTorque, steerAngle, radius = 0.5f, suspensionDistance = 0.3f;
+		public float radius = 0.5f, suspensionDistance = 0.3f;
+		float motor, brake, steer;
+		// A non-finite value is not applied: the wheel keeps the last valid one.
+		public float motorTorque { get { return motor; } set { if (float.IsFinite(value)) motor = value; } }
+		public float brakeTorque { get { return brake; } set { if (float.IsFinite(value)) brake = value; } }
+		public float steerAngle { get { return steer; } set { if (float.IsFinite(value)) steer = value; } }
 		public float rpm {
 			get { Rigidbody r = attachedRigidbody; return r == null ? 0f : Vector3.Dot(r.velocity, transform.forward) / (2f * Mathf.PI * radius) * 60f; }
 		}
