@@ -121,6 +121,7 @@ public class StartTests : IDisposable {
 		Assert.Equal("us", PlayerPrefs.GetString("CountryCode"));	// a failed look-up counts as "us"
 		Start(name: null, restart: true);
 		Assert.DoesNotContain("[SetupDriverPanel]", TestKit.Show());
+		Assert.Contains("Text: Speedy", TestKit.Show("click Driver"));
 	}
 
 	[Fact]

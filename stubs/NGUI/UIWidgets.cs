@@ -35,11 +35,15 @@ public class UIPanel : MonoBehaviour {
 public class UIScrollView : MonoBehaviour {
 }
 
-// A text field: its value shows on its label and is saved under the PlayerPrefs key savedAs.
+// A text field: its value shows on its label and is saved under the PlayerPrefs key savedAs, whose value it shows when it starts.
 public class UIInput : MonoBehaviour {
 	public UILabel label;
 	public string savedAs;
 	string mValue = "";
+
+	void Start () {
+		if (!string.IsNullOrEmpty(savedAs) && PlayerPrefs.HasKey(savedAs)) value = PlayerPrefs.GetString(savedAs);
+	}
 
 	public string value {
 		get { return mValue; }
