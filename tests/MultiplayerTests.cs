@@ -153,5 +153,10 @@ public class MultiplayerTests : IDisposable {
 		Assert.Equal("v3,0,-15", bob.Got("inst")[4]);
 		Peer late = Bob();
 		Assert.True(Until(() => late.Got("joinfailed") != null));
+		// A player who leaves mid-race takes the car it made with it.
+		bob.Send("inst", Cars.FriendlyCarNameToObjectName("STOOGE"), "100001", "v0,0,-15", "q0,0,0,1", Application.loadedLevelName);
+		Assert.True(Until(() => GameObject.FindGameObjectWithTag("NetworkCar") != null));
+		bob.tcp.Close();
+		Assert.True(Until(() => GameObject.FindGameObjectWithTag("NetworkCar") == null));
 	}
 }
