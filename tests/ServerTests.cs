@@ -148,6 +148,8 @@ public class ServerTests : IDisposable {
 	public void FinishingARacePostsTheScoreShowsTheRankAndReportsTheLevel() {
 		Fresh();
 		Post("SetHighScore", "gameName", "TrafficRace3D2_Tutorial_City_0_2_0", "playerName", "Bob", "playerUniqueID", "bob", "playerScore", "9999");
+		// Each field is read under the one name the game sends.
+		Assert.Equal("ERROR", Post("SetHighScore", "gameName", "TrafficRace3D2_Tutorial_City_0_2_0", "playerUniqueID", "cy", "score", "9999"));
 		PlayerPrefs.SetInt("LastStoredRank_TrafficRace3D2_Tutorial_City_0_2_0", 3);
 		Assert.Contains("Rank: RANK: 2", Race());
 		Assert.True(GameObject.Find("Rank Up").activeSelf);

@@ -70,9 +70,8 @@ public class GameServer {
 		}
 	}
 
-	static string Get(Dictionary<string, string> f, params string[] keys) {
-		foreach(string k in keys) if(f.TryGetValue(k, out string v) && !string.IsNullOrEmpty(v)) return v;
-		return "";
+	static string Get(Dictionary<string, string> f, string key) {
+		return f.TryGetValue(key, out string v) && v != null ? v : "";
 	}
 
 	Dictionary<string, Entry> Ranking(string game) {
@@ -81,17 +80,17 @@ public class GameServer {
 	}
 
 	string Answer(string name, Dictionary<string, string> f) {
-		string game = Get(f, "gameAndLevelName", "gameName");
+		string game = Get(f, "gameName");
 		string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		switch(name) {
 		case "SetHighScore": {
 			// Every score is higher-is-better: time trial sends 10000 minus the race time in seconds.
-			if(!long.TryParse(Get(f, "score", "playerScore", "points", "playerPoints"), out long score)) return "ERROR";
-			string unique = Get(f, "playerUniqueID", "playerUniqueId", "uniqueID", "uniqueId", "unique");
+			if(!long.TryParse(Get(f, "playerScore"), out long score)) return "ERROR";
+			string unique = Get(f, "playerUniqueID");
 			Dictionary<string, Entry> r = Ranking(game);
 			if(!r.TryGetValue(unique, out Entry e)) r[unique] = e = new Entry { unique = unique, points = score };
-			e.name = Get(f, "playerName", "name");
-			e.country = Get(f, "countryCode", "country");
+			e.name = Get(f, "playerName");
+			e.country = Get(f, "countryCode");
 			if(score > e.points) e.points = score;
 			return "OK";
 		}
