@@ -375,7 +375,9 @@ public class MainMenuGUIHandler : MonoBehaviour {
 	/// </summary>
 	public void OnDriverClose() {
 		// The licence's name input saves "playerName"; the detected country goes with it.
-		if(GameGlobals.originalCountryCode.Length > 0) PlayerPrefs.SetString("CountryCode", GameGlobals.originalCountryCode);
+		if(GameGlobals.originalCountryCode.Length > 0) {
+			PlayerPrefs.SetString("CountryCode", GameGlobals.originalCountryCode);
+		}
 		PlayerPrefs.Save();
 		HideAllPanels ();
 		uiPanelMain.gameObject.SetActive(true);
