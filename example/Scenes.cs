@@ -8,6 +8,23 @@ public static partial class Scenes {
 	// Commands that belong to the scenes' play, by their word.
 	private static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>();
 
+	// The platform shell's side of OSCommunication, as the app around the game answers it on a device: a full screen ad is always
+	// ready, and one shown counts as viewed and lets the menu music play again; the other events are logged. Joined once a run,
+	// however often the scenes are registered.
+	static Scenes() {
+		OSCommunication.RequestFullScreenAd += (s, e) => OSCommunication.FullScreenAdAvailable();
+		OSCommunication.ShowFullScreenAd += (s, e) => {
+			Debug.Log("Shell: full screen ad shown and viewed");
+			GameGlobals.isFullScreenViewed = true;
+			GameGlobals.isMainMenuMusicPaused = false;
+		};
+		OSCommunication.ShowAds += (s, e) => Debug.Log("Shell: ShowAds");
+		OSCommunication.HideAds += (s, e) => Debug.Log("Shell: HideAds");
+		OSCommunication.ShowReview += (s, e) => Debug.Log("Shell: ShowReview");
+		OSCommunication.RequestReview += (s, e) => Debug.Log("Shell: RequestReview");
+		OSCommunication.ScheduleNotification += (s, e) => Debug.Log("Shell: ScheduleNotification");
+	}
+
 	public static void RegisterAll() {
 		EngineHost.RegisterScene("PreIntro", PreIntro);
 		EngineHost.RegisterScene("Intro", Intro);

@@ -115,29 +115,30 @@ public class GarageTests : IDisposable {
 	public void AViewedAdRewardsTwentyCoinsOnceButNotInTheSceneFirstSecond() {
 		Menu(wait: "wait 0.1");
 		Assert.Contains("<ViewAdButton>", TestKit.Show("click Garage", "click NextCarButton"));
+		// The button shows the shell's full screen ad (20 once viewed) and the interstitial, which pays nothing in the first second.
 		TestKit.Play("click ViewAdButton");
-		Assert.Equal(0, Coins);
+		Assert.Equal(20, Coins);
 		// A second visit to the menu (as after a race) leaves the first visit's handler behind.
 		EngineHost.LoadScene("MainMenu");
 		TestKit.Play("wait 1.5", "click Garage", "click NextCarButton", "click ViewAdButton");
-		Assert.Equal(20, Coins);
+		Assert.Equal(60, Coins);
 		Assert.Contains("Ads: interstitial shown and closed", console.ToString());
 	}
 
 	[Fact]
-	public void CoinsWindowListsRewardsForPlatformAndAdAndARowPaysOnce() {
+	public void CoinsWindowListsRewardsForPlatformAndTheShellsAdAndARowPaysOnce() {
 		Menu();
 		string screen = TestKit.Show("click Garage", "click GetMoreCoinsButton");
-		Assert.Contains("NoRewardsLabel: No rewards available right now", screen);
-		Assert.DoesNotContain("RewardNameLabel", screen);
-		OSCommunication.FullScreenAdAvailable();
-		screen = TestKit.Show("wait 0.1");
-		Assert.Contains("RewardNameLabel: VIEW AD", screen);
+		Assert.Contains("<RewardRow(Clone)>\n    RewardNameLabel: VIEW AD", screen);
 		Assert.DoesNotContain("No rewards", screen);
+		// 5 at the click, 20 once the shell's ad was viewed; the music plays again and the next ad is offered.
+		Assert.Contains("CoinsWonLabel: +5", TestKit.Show("click RewardRow(Clone)"));
+		Assert.Equal(25, Coins);
+		Assert.StartsWith("Music: Track", TestKit.Play("wait 0.1", "music")[0]);
+		Assert.Contains("<RewardRow(Clone)>\n    RewardNameLabel: VIEW AD", TestKit.Show());
 		Menu(10, RuntimePlatform.WindowsEditor);
 		screen = TestKit.Show("click Garage", "click GetMoreCoinsButton");
-		Assert.Contains("<RewardRow(Clone)>\n    RewardNameLabel: WRITE REVIEW", screen);
-		Assert.DoesNotContain("VIEW AD", screen);
+		Assert.Contains("<RewardRow(Clone)>\n    RewardNameLabel: WRITE REVIEW\n  <RewardRow(Clone)>\n    RewardNameLabel: VIEW AD", screen);
 		Assert.Contains("<RewardRow(Clone)> (disabled)", TestKit.Show("click RewardRow(Clone)"));
 		Assert.Equal(new[] { "RewardRow(Clone) is disabled" }, TestKit.Play("click RewardRow(Clone)"));
 		Assert.Equal(15, Coins);
