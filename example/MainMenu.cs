@@ -56,7 +56,7 @@ public static partial class Scenes {
 		menu.uiButtonFacebook = Button(main, "Facebook", menu.OnFacebook).GetComponent<UIButton>();
 		menu.uiButtonMoreGames = Button(main, "MoreGames", menu.OnOpenMoreGames).GetComponent<UIButton>();
 		menu.uiButtonMoreGames.gameObject.SetActive(false);
-		menu.uiButtonReview = Button(main, "Review", menu.OnOpenReview).GetComponent<UIButton>();
+		menu.uiButtonReview = Button(main, "Review", menu.OnReview).GetComponent<UIButton>();
 		menu.uiButtonReview.gameObject.SetActive(false);
 		Button(main, "Feedback", menu.OnFeedbackClicked);
 		Button(main, "Newsletter", menu.OnNewsletterSubscribe);

@@ -86,28 +86,32 @@ public class StartTests : IDisposable {
 	}
 
 	[Fact]
-	public void ReviewYesOpensTheStorePageAndRecordsIt() {
+	public void TheReviewButtonAsksTheShellForAReviewAndRecordsIt() {
 		Start(RuntimePlatform.WSAPlayerX64);
 		PlayerPrefs.SetInt("facebookRewardClaimed", 1);
 		Start(RuntimePlatform.WSAPlayerX64, restart: true);
-		Assert.Contains("Header: Rate Game?", TestKit.Show("click Review"));
-		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("click Yes"));
-		Assert.Contains("[AndroidJava] android.net.Uri.parse(market://details?id=com.example.TrafficRace3D2)", console.ToString());
+		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("click Review"));
+		Assert.Contains("Shell: RequestReview", console.ToString());
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 		Start(RuntimePlatform.WSAPlayerX64, restart: true);
 		Assert.Contains("<MoreGames>", TestKit.Show());
 	}
 
 	[Fact]
-	public void AReturnToTheMenuOnAndroidAfterTwoRacesAsksForAReviewUntilAnswered() {
+	public void AReturnToTheMenuOnAndroidAfterTwoRacesAsksForAReviewUntilAnsweredAndYesOpensTheStorePage() {
 		Start(RuntimePlatform.Android);
 		GameGlobals.numberOfRacesCompletedThisSession = 2;
 		EngineHost.LoadScene("MainMenu");
-		Assert.Contains("[ReviewPanel]", TestKit.Show("wait 0.1"));
+		Assert.Contains("Header: Rate Game?", TestKit.Show("wait 0.1"));
 		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("click No"));
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 		EngineHost.LoadScene("MainMenu");
 		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("wait 0.1"));
+		PlayerPrefs.DeleteKey("reviewProvided");
+		EngineHost.LoadScene("MainMenu");
+		Assert.DoesNotContain("[ReviewPanel]", TestKit.Show("wait 0.1", "click Yes"));
+		Assert.Contains("[AndroidJava] android.net.Uri.parse(market://details?id=com.example.TrafficRace3D2)", console.ToString());
+		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 	}
 
 	[Fact]
