@@ -62,11 +62,12 @@ public static partial class Scenes {
 		Button(main, "Newsletter", menu.OnNewsletterSubscribe);
 		Label(main, "Coins", "0").gameObject.AddComponent<CoinCounter>();
 		Label(main, "Stars", "0/0").gameObject.AddComponent<StarCounter>();
-		// Music on/off, through the game's settings handler (it finds "Music Object").
+		// Input mode and music on/off, through the game's settings handler (it finds "Music Object").
 		InGameSettingsHandler settings = Add<InGameSettingsHandler>(main, "Settings");
 		settings.uiPanelTouch = Add<UIPanel>(settings.gameObject, "TouchControls", false);
 		settings.uiPanelTouchNTilt = Add<UIPanel>(settings.gameObject, "TiltControls", false);
 		settings.uiLabelInputMode = Label(settings.gameObject, "InputMode", "");
+		Button(settings.gameObject, "Input", settings.OnChangeInputMode);
 		settings.uiLabelMusic = Label(settings.gameObject, "MusicLabel", "");
 		Button(settings.gameObject, "Music", settings.OnMusicOnOffClicked);
 

@@ -151,8 +151,10 @@ public class StartTests : IDisposable {
 	}
 
 	[Fact]
-	public void MusicPlaysTheMenuTracksInTurnAndStopsWhenSwitchedOff() {
+	public void MusicPlaysTheMenuTracksInTurnAndStopsWhenSwitchedOffAndTheInputModeChanges() {
 		Start();
+		Assert.Contains("InputMode: INPUT: TILT", TestKit.Show("click Input"));
+		Assert.Equal(1, PlayerPrefs.GetInt("inputMode"));
 		string first = TestKit.Play("music")[0];
 		Assert.StartsWith("Music: Track", first);
 		Assert.NotEqual(first, TestKit.Play("wait 20", "music")[0]);
