@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using static SceneKit;
 
@@ -22,6 +23,7 @@ public static partial class Scenes {
 		commands["place"] = Place;
 		commands["touch"] = TouchControls;
 		commands["mouse"] = arg => { Input.SetMouseButton(0, arg == "down"); EngineHost.Frame(); };
+		commands["tilt"] = Tilt;
 	}
 
 	// The select-level panel: mode tabs and page toggle (each also refreshes the five level buttons, as the scene's click lists do).
@@ -321,6 +323,17 @@ public static partial class Scenes {
 				}
 			}
 		}
+		EngineHost.Frame();
+	}
+
+	// Tilts the device sideways as its sensor would read it: x (in g, -1 left .. 1 right) with gravity's rest on z.
+	static void Tilt(string arg) {
+		float x;
+		if(!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out x)) {
+			Host.output("Usage: tilt <x>");
+			return;
+		}
+		Input.acceleration = new Vector3(x, 0f, -(float)Math.Sqrt(Math.Max(0f, 1f - x * x)));
 		EngineHost.Frame();
 	}
 

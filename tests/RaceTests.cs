@@ -205,7 +205,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void KeysAndTouchControlsDriveTheCarWhichBrakesWhenTheRaceIsNotRunning() {
+	public void KeysTouchControlsAndTiltDriveTheCarWhichBrakesWhenTheRaceIsNotRunning() {
 		Fresh();
 		EngineHost.LoadScene("Intro");
 		GameGlobals.inputMode = 1;
@@ -236,6 +236,8 @@ public class RaceTests {
 		Assert.True(Car().steerInput > 0f);
 		TestKit.Play("touch");
 		Assert.True(Car().throttleInput == 0f && Car().steerInput == 0f);
+		TestKit.Play("click Menu", "click Settings", "click Input", "click Input", "click Back", "click Resume", "tilt -0.4");
+		Assert.Equal(-0.4f, Car().steerInput, 3);
 	}
 
 	[Fact]
