@@ -78,7 +78,8 @@ public static partial class Scenes {
 		CarPrefabs();
 		GameObject track = Root("Track");
 		track.AddComponent<LevelStartScript>();
-		Child(track, "Spawn Point").AddComponent<PlayerSpawnHandler>().transform.position = new Vector3(0f, 0f, -15f);
+		// Endless tracks score the distance as 1 + z - 10, so their spawn point stands at z 10.
+		Child(track, "Spawn Point").AddComponent<PlayerSpawnHandler>().transform.position = new Vector3(0f, 0f, level.StartsWith("Endless") ? 10f : -15f);
 		// Endless tracks spawn their checkpoints as they go.
 		if(!level.StartsWith("Endless")) {
 			GameObject points = Child(track, "CheckPoints");

@@ -25,6 +25,8 @@ public class EndlessTests {
 		Start("Endless Tab");
 		Assert.Equal("Endless_Straight3LaneFreeway", Application.loadedLevelName);
 		Assert.Equal(1, GameGlobals.gameType);
+		// The car starts where the distance score (1 + z - 10) is 1.
+		Assert.StartsWith("EDY_Standard(Clone): at 0,10 ", TestKit.Play("traffic")[0]);
 		int shown = int.Parse(Label("Lap Counter"));
 		TestKit.Play("wait 2");
 		Assert.InRange(int.Parse(Label("Lap Counter")), shown - 3, shown - 1);
@@ -70,7 +72,7 @@ public class EndlessTests {
 			Assert.InRange(car.transform.position.z, 250f, 400f);
 			Assert.True(car.transform.forward.z > 0.9f);
 		}
-		Assert.Contains(TestKit.Play("traffic"), l => l.StartsWith("AI_") && l.Contains("heading 0"));
+		Assert.Equal(cars.Length, TestKit.Play("traffic").Count(l => l.StartsWith("AI_") && l.Contains(" heading ")));
 		TestKit.Play("place", "place", "wait 2.5");
 		Assert.All(cars, c => Assert.True(c.tag == "AICar_Available" || c.transform.position.z > 1100f));
 		Assert.All(Cars(), c => Assert.True(c.transform.position.z > 1100f));
