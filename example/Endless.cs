@@ -123,9 +123,24 @@ public static partial class Scenes {
 		return wheel;
 	}
 
-	// The race tracks with traffic: ground, traffic paths round the track's loop (and one the other way), the traffic spawner, a race
-	// opponent on the racing line and the tracks' other scenery.
+	// The race tracks' opponent on the racing line (on every race track) and, on the tracks with traffic: ground, traffic paths round
+	// the track's loop (and one the other way), the traffic spawner and the tracks' other scenery.
 	static partial void Traffic(string level, GameObject scene) {
+		if(level.StartsWith("Endless")) {
+			return;
+		}
+		Vector3[] loop = new[] { Vector3.zero }.Concat(checkPointPlaces).ToArray();
+		GameObject line = Path("Racing Line", null, loop, 0, 60);
+
+		// Its grid slot is beside the player's, on the side the online players' slots (3 and more to the right) leave free.
+		GameObject opponent = Root("Opponent", "AICar");
+		opponent.layer = CarLayer;
+		opponent.transform.position = new Vector3(-3, 0, -15);
+		opponent.AddComponent<Rigidbody>();
+		opponent.AddComponent<BoxCollider>().size = new Vector3(2, 1.5f, 4.5f);
+		opponent.AddComponent<EVP.VehicleController>();
+		opponent.AddComponent<AI_RaceCar_Edy>().wayPointRoot = line.transform;
+
 		if(level != "RoundHill" && level != "Rally" && level != "Tutorial_City") {
 			return;
 		}
@@ -136,22 +151,15 @@ public static partial class Scenes {
 		ground.AddComponent<MeshRenderer>();
 		ground.AddComponent<AdjustMipMapBias>();
 
-		Vector3[] loop = new[] { Vector3.zero }.Concat(checkPointPlaces).ToArray();
+		// A path's lanes lie to its left (-1), on it (0) and, on three-lane tracks, to its right (1): the reverse path runs one lane (3.5)
+		// inside the loop, to the forward path's right, so the lanes 0 of the two never meet.
 		Path("AIPath Forward", "AIWayPointRoot", loop, 25, 40);
-		Path("AIPath Reverse", "AIWayPointRoot", loop.Reverse().ToArray(), 25, 40);
-		GameObject line = Path("Racing Line", null, loop, 0, 60);
+		Vector3[] inside = loop.Reverse().Select(p => p + new Vector3(p.x < 50 ? 3.5f : -3.5f, 0, p.z > 0 ? -3.5f : p.z < 0 ? 3.5f : 0)).ToArray();
+		Path("AIPath Reverse", "AIWayPointRoot", inside, 25, 40);
 
 		AISpawnHandler traffic = Root("AI Spawner").AddComponent<AISpawnHandler>();
 		traffic.activeCamera = GameObject.Find("Main Camera").GetComponent<Camera>();
 		traffic.aiCarsToUse = new[] { AICar("AI_Sedan"), AICar("AI_PickUp"), AICar("AI_Bus") };
-
-		GameObject opponent = Root("Opponent", "AICar");
-		opponent.layer = CarLayer;
-		opponent.transform.position = new Vector3(4, 0, -15);
-		opponent.AddComponent<Rigidbody>();
-		opponent.AddComponent<BoxCollider>().size = new Vector3(2, 1.5f, 4.5f);
-		opponent.AddComponent<EVP.VehicleController>();
-		opponent.AddComponent<AI_RaceCar_Edy>().wayPointRoot = line.transform;
 
 		// Scenery: a speed zone, a camera that is only on in the editor with its picture effects, and the tutorial's path hint.
 		Child(scene, "Speed Zone").AddComponent<DrawSpeedZone>().transform.localScale = new Vector3(12, 4, 30);

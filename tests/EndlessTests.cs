@@ -18,6 +18,11 @@ public class EndlessTests {
 
 	static string Label(string name) { return Host.FindActive(name).GetComponent<UILabel>().text; }
 	static string Message() { return GameObject.Find("UI Root (2D) - In Game").GetComponent<InGameGUIHandler>().uiLabelLapCompleted.text; }
+	// The other car faces this one from close ahead in its lane.
+	static bool HeadOn(GameObject car, GameObject other) {
+		Vector3 p = car.transform.InverseTransformPoint(other.transform.position);
+		return Vector3.Dot(car.transform.forward, other.transform.forward) < -0.9f && Mathf.Abs(p.x) < 1f && p.z > 0f && p.z < 20f;
+	}
 	static GameObject[] Cars() { return GameObject.FindGameObjectsWithTag("AICar").Where(c => c.name != "Opponent").ToArray(); }
 
 	[Fact]
@@ -91,7 +96,11 @@ public class EndlessTests {
 			Assert.All(cars.Where(o => o != car), o => Assert.True((o.transform.position - car.transform.position).magnitude > 19f));
 		}
 		Vector3[] from = cars.Select(c => c.transform.position).ToArray();
-		TestKit.Play("wait 12");
+		// None meets another head-on: the reverse path lies a lane beside the forward one.
+		for(int i = 0; i < 12; i++) {
+			TestKit.Play("wait 1");
+			Assert.DoesNotContain(cars, c => cars.Any(o => HeadOn(c, o)));
+		}
 		Assert.All(cars, c => Assert.True((c.transform.position - from[System.Array.IndexOf(cars, c)]).magnitude > 10f));
 		Assert.Contains(cars, c => c.GetComponent<AI_BasicCar>().speed > 15f);
 		// Cars beyond the track's maximum distance go back to the pool; recycled onto a waypoint, they drive on from there.
@@ -105,11 +114,16 @@ public class EndlessTests {
 	}
 
 	[Fact]
-	public void TheRaceOpponentDrivesRoundTheRacingLine() {
-		Start("Race Tab");
+	public void TheRaceOpponentStartsOnItsOwnGridSlotAndDrivesRoundTheRacingLineOnEveryRaceTrack() {
+		Start("Race Tab", "wait 0.1");
+		// Beside the player's slot, clear of the online players' (3 to the right and 8 back).
+		Assert.Contains(TestKit.Play("traffic"), l => l.StartsWith("Opponent: at -3,-15 "));
 		AI_RaceCar_Edy opponent = Host.FindActive("Opponent").GetComponent<AI_RaceCar_Edy>();
-		TestKit.Play("wait 20");
+		TestKit.Play("wait 21");
 		Assert.True(opponent.currentWaypoint > 2);
 		Assert.True(opponent.transform.position.x > 50f);
+		EngineHost.LoadScene("RaceTrackWide");
+		TestKit.Play("wait 21");
+		Assert.True(Host.FindActive("Opponent").transform.position.x > 50f);
 	}
 }
