@@ -180,7 +180,7 @@ public static partial class Scenes {
 			GameObject rallyCar = Root("Runaway Rally Car");
 			rallyCar.transform.position = new Vector3(-100, 0, 0);
 			rallyCar.AddComponent<Rigidbody>().mass = 800;
-			rallyCar.AddComponent<AI_SuperBasicCar>();
+			rallyCar.AddComponent<AI_SuperBasicCar>().throttelInput = 1f;
 			GameObject log = Root("Rolling Log", "Obstacle");
 			log.transform.position = new Vector3(-120, 1, 100);
 			log.AddComponent<Rigidbody>().mass = 50000;

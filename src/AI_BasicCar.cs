@@ -113,6 +113,10 @@ public class AI_BasicCar : MonoBehaviour
         {
             // Outside level state 1 the car only brakes, so it holds still before the start and
             // after the end.
+            frontLeftWheel.motorTorque = 0;
+            frontRightWheel.motorTorque = 0;
+            rearLeftWheel.motorTorque = 0;
+            rearRightWheel.motorTorque = 0;
             Break(100);
         }
     }
@@ -132,7 +136,7 @@ public class AI_BasicCar : MonoBehaviour
         if (closestDistanceToObstacle < 10)
         {
             //Slow down
-            float thrn = 1f / (closestDistanceToObstacle - 3f);
+            float thrn = 1f / Mathf.Max(closestDistanceToObstacle - 3f, 1f);
             thrn = Mathf.Clamp01(thrn);
             throttleInput = thrn * -1f;
         }
@@ -200,8 +204,8 @@ public class AI_BasicCar : MonoBehaviour
 
         if (throttleInput > 0)
         {
-            Accelerate();
             Break(0);
+            Accelerate();
         }
         else if (throttleInput < 0)//break
         {
@@ -349,7 +353,7 @@ public class AI_BasicCar : MonoBehaviour
         float antiRollForce = (leftSuspensionTravelRatio - rightSuspensionTravelRatio) * antiRoll;
         if (isLeftGrounded)
         {
-            rigidBodyAI.AddForceAtPosition(leftWheel.transform.up * -antiRollForce,
+            rigidBodyAI.AddForceAtPosition(leftWheel.transform.up * antiRollForce,
                 leftWheel.transform.position);
         }
         if (isRightGrounded)

@@ -65,9 +65,9 @@ public class AI_RaceCar_Edy : MonoBehaviour
         // units.
         if (closestDistanceToObstacle < 5f + speed * 0.5f)
         {
-            // Braking grows with distance and is clamped to -1 further down, so any obstacle
-            // beyond 0.1 units gives full brake.
-            float thrn = closestDistanceToObstacle / 1f * 10f;
+            // Braking grows as the obstacle nears and is clamped to -1 further down, so any
+            // obstacle within 10 units gives full brake.
+            float thrn = 1f / closestDistanceToObstacle * 10f;
             throttleInput = thrn * -1f;
         }
         else if (speedFromLastPassedWaypoint == 0)
@@ -122,8 +122,7 @@ public class AI_RaceCar_Edy : MonoBehaviour
         }
         else if (throttleInput < 0)//break
         {
-            // Throttle is not reset in this branch, so the controller keeps the last forward value
-            // along with the brake.
+            vehicleController.throttleInput = 0;
             vehicleController.brakeInput = throttleInput * -1f;
         }
     }
@@ -136,8 +135,7 @@ public class AI_RaceCar_Edy : MonoBehaviour
             forwardRay.direction = gameObject.transform.forward;
             closestDistanceToObstacle = 1000;
 
-            // The ray only reaches 5 units and uses no layer mask. The last matching hit in the
-            // array wins, not the nearest.
+            // The ray only reaches 5 units and uses no layer mask. The nearest matching hit is kept.
             hitInfoForwardRay = Physics.RaycastAll(forwardRay, 5);
             for (var i = 0; i < hitInfoForwardRay.Length; i++)
             {
@@ -147,7 +145,7 @@ public class AI_RaceCar_Edy : MonoBehaviour
                         hitInfoForwardRay[i].collider.gameObject.transform.root.gameObject.tag == "Player" ||
                         hitInfoForwardRay[i].collider.gameObject.transform.root.gameObject.tag == "Obstacle")
                     {
-                        closestDistanceToObstacle = hitInfoForwardRay[i].distance;
+                        closestDistanceToObstacle = Mathf.Min(closestDistanceToObstacle, hitInfoForwardRay[i].distance);
                     }
                 }
             }

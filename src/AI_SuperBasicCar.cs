@@ -81,7 +81,7 @@ public class AI_SuperBasicCar : MonoBehaviour
         flatVelocity.y = 0.0f;
         flatVelocity.z = carRigidBody.velocity.z;
 
-        carDirection = transform.TransformDirection(transform.forward);
+        carDirection = transform.forward;
 
         flatDirection.x = carDirection.x;
         flatDirection.y = 0;
@@ -96,6 +96,7 @@ public class AI_SuperBasicCar : MonoBehaviour
         // while reversing.
         rev = Mathf.Sign(Vector3.Dot(flatVelocity, flatDirection));
 
+        throttle = throttelInput;
         engineForce = flatDirection * (power * throttle) * carRigidBody.mass;
 
         actualTurn = steeringInput;

@@ -6,9 +6,8 @@ public class MoveObjectForward : MonoBehaviour {
 	void Start () {
 	}
 	
-	// Update is called once per frame
-	void Update () {
-		// Force is added every frame, so the push scales with frame rate.
+	// FixedUpdate is called once per physics step, so the push does not depend on the frame rate.
+	void FixedUpdate () {
 		GetComponent<Rigidbody>().AddForce(new Vector3(0, 0, -10000.5f));
 	}
 }

@@ -111,6 +111,19 @@ public class EndlessTests {
 		GameGlobals.aiMaxDistanceSqr = maxDistance;
 		TestKit.Play("wait 5");
 		Assert.DoesNotContain("NaN", string.Join("\n", TestKit.Play("traffic")));
+		// Once the race is over the traffic brakes to a stop and holds still.
+		GameGlobals.levelState = 2;
+		TestKit.Play("wait 16");
+		Assert.All(Cars(), c => Assert.True(c.GetComponent<AI_BasicCar>().speed < 1f));
+		// Something closer than 3 units ahead gives full brake.
+		AI_BasicCar stopped = Cars()[0].GetComponent<AI_BasicCar>();
+		GameObject wreck = new GameObject("Wreck");
+		wreck.tag = "Obstacle";
+		wreck.layer = 9;
+		wreck.transform.position = stopped.transform.position + stopped.transform.forward * 2.5f + Vector3.up;
+		wreck.AddComponent<BoxCollider>();
+		TestKit.Play("wait 0.6");
+		Assert.Equal(-1f, stopped.throttleInput);
 	}
 
 	[Fact]
@@ -119,7 +132,15 @@ public class EndlessTests {
 		// Beside the player's slot, clear of the online players' (3 to the right and 8 back).
 		Assert.Contains(TestKit.Play("traffic"), l => l.StartsWith("Opponent: at -3,-15 "));
 		AI_RaceCar_Edy opponent = Host.FindActive("Opponent").GetComponent<AI_RaceCar_Edy>();
-		TestKit.Play("wait 21");
+		EVP.VehicleController controller = opponent.GetComponent<EVP.VehicleController>();
+		// It brakes for the corners, and lets the throttle go while it does.
+		bool braked = false;
+		for(int i = 0; i < 42; i++) {
+			TestKit.Play("wait 0.5");
+			braked = braked || controller.brakeInput > 0f;
+			Assert.False(controller.brakeInput > 0f && controller.throttleInput > 0f);
+		}
+		Assert.True(braked);
 		Assert.True(opponent.currentWaypoint > 2);
 		Assert.True(opponent.transform.position.x > 50f);
 		EngineHost.LoadScene("RaceTrackWide");

@@ -241,6 +241,21 @@ public class RaceTests {
 	}
 
 	[Fact]
+	public void TheRunawayRallyCarDrivesAlongItsHeadingOnItsThrottle() {
+		Race("Rally");
+		GameObject car = Find("Runaway Rally Car");
+		Rigidbody body = car.GetComponent<Rigidbody>();
+		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		TestKit.Play("wait 1");
+		Assert.True(body.velocity.x > 10f && Mathf.Abs(body.velocity.z) < 1f);
+		car.GetComponent<AI_SuperBasicCar>().throttelInput = 0f;
+		TestKit.Play("wait 0.1");
+		float speed = body.velocity.magnitude;
+		TestKit.Play("wait 1");
+		Assert.Equal(speed, body.velocity.magnitude, 2);
+	}
+
+	[Fact]
 	public void TheTutorialWalksItsStepsOnThePlayersActionsAndSkippingIsSaved() {
 		Race("Tutorial_City");
 		string text = Gui + "TutorialPanel/Tutorial Text";

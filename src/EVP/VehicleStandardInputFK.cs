@@ -154,7 +154,7 @@ namespace EVP
                                         if(uiRayHits[j].collider.gameObject.name == "Control - Left")
                                         {
                                             if(-1f * inputXDirectionLastFrame < 0)
-                                                touchSteerInput = 0;
+                                                testLeftInput = 0;
 
                                             // The ramp moves 0.9 per second toward -1, then is
                                             // squared and scaled by 0.7, so touch steering peaks
@@ -169,7 +169,7 @@ namespace EVP
                                         else if (uiRayHits[j].collider.gameObject.name == "Control - Right")
                                         {
                                             if (1f * inputXDirectionLastFrame < 0)
-                                                touchSteerInput = 0;
+                                                testRightInput = 0;
 
                                             testRightInput = Mathf.MoveTowards(testRightInput, 1, Time.deltaTime * 0.9f);
 
