@@ -59,6 +59,9 @@ public static class Achievements
 
         PlayerPrefs.SetInt(achivementName, level);
 
+        //Refresh... 
+        LoadAchivements();
+
         //Track completed achivement in DDNA
         EventBuilder builder = new EventBuilder();
         var event_builder = builder
@@ -67,9 +70,6 @@ public static class Achievements
             .AddParam("achievementsTotalUnlocked", CountUnlockedAchivements());        
 
         DDNA.Instance.RecordEvent("achievementCustom", event_builder);
-
-        //Refresh... 
-        LoadAchivements();
     }
 
     public static void CheckAchivementCompletedSinglePlayerRace()

@@ -3,10 +3,9 @@ using UnityEngine;
 public static class Cars
 {
 	/// <summary>
-	/// Compared against GetNumberOfCarsUnlocked, which checks five keys, so the difference can go
-	/// negative.
+	/// Compared against GetNumberOfCarsUnlocked, which checks the five unlockable cars' keys.
 	/// </summary>
-	private static int numberOfUnlockableCars = 3; // Remember to increase total number if adding a new car!
+	private static int numberOfUnlockableCars = 5; // Remember to increase total number if adding a new car!
 	
 	/// <summary>
 	/// Unknown object names return "Not found: " plus the input rather than null, so callers always
@@ -149,7 +148,7 @@ public static class Cars
 	public static int GetNumberOfCarsUnlocksLeft()
 	{
 		int numberOfCarsUnlocksLeft = 0;
-		// Example: 3 unlockable minus 5 unlocked gives -2.
+		// Example: 5 unlockable minus 2 unlocked gives 3.
 		numberOfCarsUnlocksLeft = numberOfUnlockableCars - GetNumberOfCarsUnlocked();
 		
 		return numberOfCarsUnlocksLeft;

@@ -9,11 +9,11 @@ public class FeedbackHandler
 
 		WWW www = new WWW(UrlString);
 		
-		// Blocks the calling thread until the request completes.
+		// Blocks the calling thread until the request completes or 10 seconds pass.
 		WaitForResponse(www);
 		
-		// An empty error means success; a failure logs the full URL.
-		if (string.IsNullOrEmpty(www.error))
+		// A completed request with an empty error means success; a failure logs the full URL.
+		if (www.isDone && string.IsNullOrEmpty(www.error))
 		{
 			Utils.DebugLog("HTTP feedback Sent");
 			return true;
@@ -26,13 +26,16 @@ public class FeedbackHandler
 	
 	private static void WaitForResponse(WWW www)
 	{
-		// Busy-waits with no timeout, so a request that never finishes never returns.
+		// Checks every 10 ms and gives up after 10 seconds, so a request that never finishes
+		// does not hold the game forever.
+		System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 		while (true)
 		{
-			if (www.isDone)
+			if (www.isDone || watch.Elapsed.TotalSeconds > 10)
 			{
 				break;
 			}
+			System.Threading.Thread.Sleep(10);
 		}
 	}
 }

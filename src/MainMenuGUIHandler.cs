@@ -145,7 +145,10 @@ public class MainMenuGUIHandler : MonoBehaviour {
 					&& !uiPanelGarage.gameObject.activeInHierarchy
 					&& !uiPanelAchievements.gameObject.activeInHierarchy
 					&& !uiPanelSetupDriver.gameObject.activeInHierarchy
-					&& !uiPanelMoreGames.gameObject.activeInHierarchy) {
+					&& !uiPanelMoreGames.gameObject.activeInHierarchy
+					&& !uiPanelStore.gameObject.activeInHierarchy
+					&& !uiPanelReview.gameObject.activeInHierarchy
+					&& !uiPanelUpdate.gameObject.activeInHierarchy) {
 					Application.Quit();
 				}
 			} else {
@@ -330,15 +333,17 @@ public class MainMenuGUIHandler : MonoBehaviour {
 		PlayerPrefs.SetInt ("reviewProvided", 1);
 		PlayerPrefs.Save ();
 
-		// Opens the store listing through an Android ACTION_VIEW intent started on the current
+		// On Android, opens the store listing through an ACTION_VIEW intent started on the current
 		// Unity activity.
-		AndroidJavaClass intentClass = new AndroidJavaClass("android.net.Uri");
-		AndroidJavaObject intentObject = intentClass.CallStatic<AndroidJavaObject>("parse", "market://details?id=com.example.TrafficRace3D2");
-		AndroidJavaClass intentClass2 = new AndroidJavaClass("android.content.Intent");
-		AndroidJavaObject intentObject2 = new AndroidJavaObject ("android.content.Intent", intentClass2.GetStatic<string>("ACTION_VIEW"), intentObject);
-		AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
-		currentActivity.Call("startActivity", intentObject2);
+		if(Application.platform == RuntimePlatform.Android) {
+			AndroidJavaClass intentClass = new AndroidJavaClass("android.net.Uri");
+			AndroidJavaObject intentObject = intentClass.CallStatic<AndroidJavaObject>("parse", "market://details?id=com.example.TrafficRace3D2");
+			AndroidJavaClass intentClass2 = new AndroidJavaClass("android.content.Intent");
+			AndroidJavaObject intentObject2 = new AndroidJavaObject ("android.content.Intent", intentClass2.GetStatic<string>("ACTION_VIEW"), intentObject);
+			AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
+			currentActivity.Call("startActivity", intentObject2);
+		}
 
 		uiPanelMain.gameObject.SetActive(true);
 	}

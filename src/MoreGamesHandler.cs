@@ -42,9 +42,8 @@ public class MoreGamesHandler : MonoBehaviour {
 	}
 
 	public void OnSuperBounceBallMaze() {
-		// Windows Store builds open the web page. Every other platform takes the Android intent
-		// path.
-		if(Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerARM) {
+		// Android takes the intent path. Every other platform opens the web page.
+		if(Application.platform != RuntimePlatform.Android) {
 			Application.OpenURL ("https://www.microsoft.com/en-us/store/apps/super-bounce-ball-maze/SUPER_BOUNCE_BALL_MAZE_STORE_ID");
 		} else {
 			AndroidJavaClass intentClass = new AndroidJavaClass("android.net.Uri");

@@ -54,7 +54,7 @@ public class TrafficRace3DSetup : MonoBehaviour
 		WWW wwwRequest = new WWW("http://ip-api.com/json");
 		
 		yield return wwwRequest;
-		if (string.IsNullOrEmpty(wwwRequest.error))
+		if (string.IsNullOrEmpty(wwwRequest.error) && wwwRequest.text.IndexOf("countryCode") >= 0)
 		{
 			
 			

@@ -53,7 +53,8 @@ public static class Utils
 	public static string ConverToStringColorFormat(Color color)
 	{
 		//"r=1,g=1,b=1"; returns white	
-		string colorSetting = "r=" + color.r + ",g=" + color.g + ",b=" + color.b;
+		System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+		string colorSetting = "r=" + color.r.ToString(invariant) + ",g=" + color.g.ToString(invariant) + ",b=" + color.b.ToString(invariant);
 		return colorSetting;
 	}
 	public static Color ConverFromStringColorFormat(string colorString)
@@ -84,9 +85,9 @@ public static class Utils
 		{
 			// Any parse failure leaves every channel at 0, so the result becomes black; pieces
 			// without '=' throw IndexOutOfRange, which is also caught here.
-			valueR = System.Convert.ToSingle(tempR[1]);
-			valueG = System.Convert.ToSingle(tempG[1]);
-			valueB = System.Convert.ToSingle(tempB[1]);
+			valueR = System.Convert.ToSingle(tempR[1], System.Globalization.CultureInfo.InvariantCulture);
+			valueG = System.Convert.ToSingle(tempG[1], System.Globalization.CultureInfo.InvariantCulture);
+			valueB = System.Convert.ToSingle(tempB[1], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch(System.Exception)
 		{

@@ -71,16 +71,16 @@ public class RulesTests {
 	}
 
 	[Fact]
-	public void UnlockedCarsCountByKeyPresenceAndTheUnlocksLeftGoNegative() {
+	public void UnlockedCarsCountByKeyPresenceAndTheUnlocksLeftCountDownToZero() {
 		Fresh();
 		Assert.Equal(0, Cars.GetNumberOfCarsUnlocked());
-		Assert.Equal(3, Cars.GetNumberOfCarsUnlocksLeft());
+		Assert.Equal(5, Cars.GetNumberOfCarsUnlocksLeft());
 		PlayerPrefs.SetInt("MAXI_unlocked", 0);
 		PlayerPrefs.SetInt("STOOGE_unlocked", 1);
 		Assert.Equal(1, Cars.GetNumberOfCarsUnlocked());
 		foreach(string car in new[] { "BEAST", "THE WIDOWMAKER", "PREZA", "PORSH" }) PlayerPrefs.SetInt(car + "_unlocked", 1);
 		Assert.Equal(5, Cars.GetNumberOfCarsUnlocked());
-		Assert.Equal(-2, Cars.GetNumberOfCarsUnlocksLeft());
+		Assert.Equal(0, Cars.GetNumberOfCarsUnlocksLeft());
 	}
 
 	[Fact]
@@ -94,6 +94,15 @@ public class RulesTests {
 		Assert.Equal(Color.black, Utils.ConverFromStringColorFormat("1,1,1"));
 		// Channels parsed before the one that fails keep their value.
 		Assert.Equal(new Color(1f, 0f, 0f, 1f), Utils.ConverFromStringColorFormat("r=1,g=oops,b=1"));
+		// A device whose decimal separator is a comma writes and reads the same text.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try {
+			Assert.Equal("r=0.5,g=0.25,b=1", Utils.ConverToStringColorFormat(c));
+			Assert.Equal(new Color(0.5f, 0.25f, 1f, 1f), Utils.ConverFromStringColorFormat("r=0.5,g=0.25,b=1"));
+		} finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

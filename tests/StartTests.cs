@@ -95,6 +95,14 @@ public class StartTests : IDisposable {
 		Assert.Equal(1, PlayerPrefs.GetInt("reviewProvided"));
 		Start(RuntimePlatform.WSAPlayerX64, restart: true);
 		Assert.Contains("<MoreGames>", TestKit.Show());
+		// The prompt after two races: Yes goes back to the menu without the Android store intent.
+		PlayerPrefs.DeleteKey("reviewProvided");
+		GameGlobals.numberOfRacesCompletedThisSession = 2;
+		EngineHost.LoadScene("MainMenu");
+		Assert.Contains("Header: Rate Game?", TestKit.Show("wait 0.1"));
+		string screen = TestKit.Show("click Yes");
+		Assert.True(screen.Contains("[MainPanel]") && !screen.Contains("[ReviewPanel]"));
+		Assert.DoesNotContain("[AndroidJava]", console.ToString());
 	}
 
 	[Fact]
