@@ -23,7 +23,8 @@ public class GUIMultiplayerAlert : MonoBehaviour {
 		{
 			Utils.DebugLogError("GUIMultiplayerAlert can't find MultiplayerAlertPanel, killing myself!");
 			// Returning here matters: Destroy takes effect at the end of the frame, so Start would
-			// otherwise carry on with a null panel.
+			// otherwise carry on with a null panel. Disabled, it runs no Update before then.
+			enabled = false;
 			GameObject.Destroy(this);
 			return;
 		}

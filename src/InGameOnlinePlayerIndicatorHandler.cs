@@ -32,6 +32,11 @@ public class InGameOnlinePlayerIndicatorHandler : MonoBehaviour {
 
 	void Update () 
 	{
+		// A target gone with its leaving player leaves nothing to follow.
+		if(target == null)
+		{
+			return;
+		}
 		if(photonView == null)
 		{
 			// The PhotonView is looked up lazily because the target may not carry one yet at
@@ -91,10 +96,6 @@ public class InGameOnlinePlayerIndicatorHandler : MonoBehaviour {
 		if(playerTransform == null)
 		{
 			playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
-		}
-		if(target == null)
-		{
-			return;
 		}
 		
 		float distance = (target.position - playerTransform.position).magnitude;

@@ -128,7 +128,7 @@ public class NetworkCarHandler : Photon.MonoBehaviour
 			
 
 			actualRotation = Quaternion.Lerp (transform.rotation, networkRotation, Time.deltaTime * lerpSmoothness);			
-			actualVelocity = Vector3.Lerp (myRigidBody.velocity, networkVelocity, (lerpSmoothness * Time.deltaTime) * lerpSmoothness);
+			actualVelocity = Vector3.Lerp (myRigidBody.velocity, networkVelocity, Time.deltaTime * lerpSmoothness);
 			actualAngularVelocity = Vector3.Lerp(myRigidBody.angularVelocity,networkAngularVelocity,Time.deltaTime*lerpSmoothness);
 			myRigidBody.velocity = actualVelocity;
 			myRigidBody.angularVelocity=actualAngularVelocity;
@@ -162,7 +162,7 @@ public class NetworkCarHandler : Photon.MonoBehaviour
 				{
 					wheelDirection= -1;
 				}
-				float rotationAngle=wheelDirection*myRigidBody.velocity.sqrMagnitude*150*Time.deltaTime;
+				float rotationAngle=wheelDirection*myRigidBody.velocity.magnitude*150*Time.deltaTime;
 				wheelFR.Rotate(rotationAxis,rotationAngle);
 				wheelFL.Rotate(rotationAxis,rotationAngle);
 				wheelRR.Rotate(rotationAxis,rotationAngle);
@@ -183,6 +183,11 @@ public class NetworkCarHandler : Photon.MonoBehaviour
 	public void FinishedRace(string winnerUniquePlayerID)
 	{
 		Utils.DebugLog("RPC FinishedRace received. Tag:"+gameObject.tag);
+		// Only the first finish counts: a player finishing a moment later does not replace the winner.
+		if(GameGlobals.multiplayerWinnerUniqueID.Length > 0)
+		{
+			return;
+		}
 		Utils.DebugLog("RPC first time received");
 
 		GameGlobals.multiplayerWinnerUniqueID=winnerUniquePlayerID;

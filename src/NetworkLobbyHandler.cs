@@ -54,6 +54,8 @@ public class NetworkLobbyHandler : Photon.MonoBehaviour {
 
 	public bool isStartCountDownStarted=false;
 
+	bool isReconnectPending=false;
+
 
 	// Use this for initialization
 	void Start () {
@@ -434,12 +436,24 @@ public class NetworkLobbyHandler : Photon.MonoBehaviour {
 
 		PhotonNetwork.logLevel = PhotonLogLevel.ErrorsOnly;
 
-		// Drops any earlier connection so ConnectUsingSettings starts fresh.
-		PhotonNetwork.Disconnect();
+		// Drops any earlier connection so ConnectUsingSettings starts fresh. Disconnecting ends
+		// later, so the new connection is made in OnDisconnectedFromPhoton.
+		if (PhotonNetwork.connected) {
+			isReconnectPending=true;
+			PhotonNetwork.Disconnect();
+			return;
+		}
 
 		// Players are only matched with others on the same network version.
 		PhotonNetwork.ConnectUsingSettings (GameGlobals.gameNetworkVersion);
 		GameGlobals.isPlayerInLobby = true;
+	}
+
+	void OnDisconnectedFromPhoton() {
+		if (isReconnectPending) {
+			isReconnectPending=false;
+			Connect ();
+		}
 	}
 		
 
