@@ -1,9 +1,9 @@
 using System;
 using UnityEngine;
 /// <summary>
-/// Drives a car over WheelColliders: steers toward waypoints (or a point 20 units ahead in game
-/// type 1), holds a random target speed, slows for anything in front, changes lane to overtake and
-/// reverses out when stuck.
+/// Drives a car over WheelColliders: steers toward waypoints (or a point 20 units ahead in the
+/// endless game type), holds a random target speed, slows for anything in front, changes lane to
+/// overtake and reverses out when stuck.
 /// </summary>
 public class AI_BasicCar : MonoBehaviour
 {
@@ -99,7 +99,7 @@ public class AI_BasicCar : MonoBehaviour
 
     void Accelerate()
     {
-        if (GameGlobals.levelState == 1)
+        if (GameGlobals.levelState == GameGlobalsLevelState.INGAME)
         {
             // Lerp with Time.deltaTime eases torque toward maxTorque rather than jumping, so
             // launch force builds over roughly a second.
@@ -111,7 +111,7 @@ public class AI_BasicCar : MonoBehaviour
         }
         else
         {
-            // Outside level state 1 the car only brakes, so it holds still before the start and
+            // Outside the running race the car only brakes, so it holds still before the start and
             // after the end.
             frontLeftWheel.motorTorque = 0;
             frontRightWheel.motorTorque = 0;
@@ -167,7 +167,7 @@ public class AI_BasicCar : MonoBehaviour
 
         // Stuck means it wants to drive but moves under 0.5 km/h; the 9 s since the last stuck
         // event stops it from being flagged again straight away.
-        if (aiDesiredSpeed > 5 && speed < 0.5f && GameGlobals.levelState == 1 && Time.time - lastTimeStuck > 9f && !isStuck)
+        if (aiDesiredSpeed > 5 && speed < 0.5f && GameGlobals.levelState == GameGlobalsLevelState.INGAME && Time.time - lastTimeStuck > 9f && !isStuck)
         {
             //Set AI car stuck to true
             isStuck = true;
@@ -179,7 +179,7 @@ public class AI_BasicCar : MonoBehaviour
 
         // The car waits 2 s before reversing and reverses until 5 s after being flagged, so
         // recovery is about 3 s of reverse.
-        if (isStuck && Time.time - lastTimeStuck > 2 && GameGlobals.levelState == 1)
+        if (isStuck && Time.time - lastTimeStuck > 2 && GameGlobals.levelState == GameGlobalsLevelState.INGAME)
         {
             //Reverse the car to get it loose
             throttleInput = -1;
@@ -368,10 +368,10 @@ public class AI_BasicCar : MonoBehaviour
     {
         float steerInput = 0f;
 
-        if (GameGlobals.levelState != 1)
+        if (GameGlobals.levelState != GameGlobalsLevelState.INGAME)
             return 0f;
 
-        if (GameGlobals.gameType == 1)
+        if (GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS)
         {
             //Use fake waypoint to go forward forever...
             endlessFakeWayPoint.x = aiPathOffset + endlessPathOffSet;

@@ -39,9 +39,9 @@ public class AI_RaceCar_Edy : MonoBehaviour
 
     void Start ()
     {
-        // This AI is only used in game type 0. Destroy waits until the end of the frame, so the
+        // This AI is only used in time trial. Destroy waits until the end of the frame, so the
         // rest of Start still runs.
-        if (GameGlobals.gameType != 0) //Not racing game
+        if (GameGlobals.gameType != GameTypes.GAMETYPE_TIMETRIAL) //Not racing game
         {
             Utils.DebugLog ("Destroying race AI, not used in this game mode!");
             Destroy(gameObject);
@@ -110,7 +110,7 @@ public class AI_RaceCar_Edy : MonoBehaviour
 
         // Before the start and after the finish throttle is zeroed; a brake command already given
         // is kept.
-        if (GameGlobals.levelState != 1)
+        if (GameGlobals.levelState != GameGlobalsLevelState.INGAME)
         {
             throttleInput = 0f;
         }

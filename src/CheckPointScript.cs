@@ -122,8 +122,8 @@ public class CheckPointScript : MonoBehaviour
 						GameGlobals.reachedCheckPointNum = CheckPointNumber;
 						GameGlobals.nextCheckPointNumber++;
 						
-						// Game type 1 is the endless mode, which awards per-checkpoint progress.
-						if (GameGlobals.gameType == 1)
+						// The endless mode awards per-checkpoint progress.
+						if (GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS)
 						{
 							GameGlobals.PlayerReachNextCheckPointEndless();
 							inGameGUIHandler.OnPassedCheckPointEndless();

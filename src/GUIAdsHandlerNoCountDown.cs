@@ -37,11 +37,11 @@ public class GUIAdsHandlerNoCountDown : MonoBehaviour {
 		// Quity check!
 		if(!GameGlobals.sceneToLoad.Contains("Endless"))
 		{
-			// Game type 1 is kept only for scenes whose name contains "Endless"; any other scene
-			// falls back to type 0.
-			if(GameGlobals.gameType == 1)
+			// The endless type is kept only for scenes whose name contains "Endless"; any other
+			// scene falls back to time trial.
+			if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS)
 			{
-				GameGlobals.gameType = 0;
+				GameGlobals.gameType = GameTypes.GAMETYPE_TIMETRIAL;
 			}
 		}
 		
@@ -120,8 +120,8 @@ public class GUIAdsHandlerNoCountDown : MonoBehaviour {
 		                               out midStar,
 		                               out maxStar);
 		
-		// Game type 1 targets are distances in metres; the other types are times in seconds.
-		if(GameGlobals.gameType == 1)
+		// Endless targets are distances in metres; the other types are times in seconds.
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS)
 		{
 			uiLabelTime1Star.text = minStar + " m";
 			uiLabelTime2Star.text = midStar + " m";

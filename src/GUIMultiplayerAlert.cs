@@ -33,7 +33,7 @@ public class GUIMultiplayerAlert : MonoBehaviour {
 		gameObjectMultiplayerAlertPanel.SetActive(false);
 		
 		// Are we in multiplayer mode? kill script!
-		if(GameGlobals.gameType == (int)GameTypes.GAMETYPE_MULTIPLAYER)
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER)
 		{
 			Utils.DebugLog("GUIMultiplayerAlert already in multiplayer mode, no need to check it!");
 			// In multiplayer the panel stays hidden and polling never starts, so Update never sees
@@ -96,7 +96,7 @@ public class GUIMultiplayerAlert : MonoBehaviour {
 		}
 		else
 		{
-			if(GameGlobals.gameType == (int)GameTypes.GAMETYPE_MULTIPLAYER)
+			if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER)
 			{
 				return;
 			}
@@ -193,7 +193,7 @@ public class GUIMultiplayerAlert : MonoBehaviour {
 					if(GameGlobals.isPlayerInLobby == false)
 					{
 						if(Application.loadedLevelName != "MainMenu" &&
-						   GameGlobals.gameType == (int)GameTypes.GAMETYPE_MULTIPLAYER)
+						   GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER)
 						{
 							// User is in a multiplayer game, don't bother him
 						}

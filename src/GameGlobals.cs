@@ -29,7 +29,7 @@ public static class GameGlobals {
 	// Game stuff
 	public static int levelState				= 0;
 	public static bool isGameSetupDone			= false;
-	public static int gameType					= 0;
+	public static int gameType					= GameTypes.GAMETYPE_TIMETRIAL;
 	public static string levelNameWithType		= string.Empty;
 	public static int reachedCheckPointNum		= 0;
 	public static int nextCheckPointNumber		= 0;
@@ -234,8 +234,8 @@ public static class GameGlobals {
 		// Race
 		if(Application.loadedLevelName == "RoundHill") {
 			//  Custom AI cars
-			if(gameType == 0) {
-				// Traffic spawns only in game type 0. Other modes on this track race without
+			if(gameType == GameTypes.GAMETYPE_TIMETRIAL) {
+				// Traffic spawns only in time trial. Other modes on this track race without
 				// traffic.
 				aiNumberOfCarsToSpawn = 10;
 			} else {
@@ -253,7 +253,7 @@ public static class GameGlobals {
 		}
 		else if(Application.loadedLevelName == "Rally") {
 			//  Custom AI cars
-			if(gameType == 0) {
+			if(gameType == GameTypes.GAMETYPE_TIMETRIAL) {
 				aiNumberOfCarsToSpawn = 10;
 			} else {
 				aiNumberOfCarsToSpawn = 0;
@@ -301,9 +301,9 @@ public static class GameGlobals {
 		
 		// Endless
 		else if(Application.loadedLevelName.Contains("Endless_Straight3LaneFreeway")) {			
-			// Endless tracks force gameType to 1 whatever was selected. Contains lets scene names
+			// Endless tracks force the endless gameType whatever was selected. Contains lets scene names
 			// that only start with this name still match.
-			gameType = 1;
+			gameType = GameTypes.GAMETYPE_ENDLESS;
 			aiNumberOfCarsToSpawn	= 10;
 			bUseAIWarmup			= false;
 			aiMinSpawnDistanceSqr	= 20000.0f;
@@ -315,7 +315,7 @@ public static class GameGlobals {
 			aiNumberOfLanes			= 3;
 		}
 		else if(Application.loadedLevelName.Contains("Endless_Straight_2LaneFreeway_2WayTraffic")) {			
-			gameType = 1;
+			gameType = GameTypes.GAMETYPE_ENDLESS;
 			aiNumberOfCarsToSpawn	= 10;
 			bUseAIWarmup			= false;
 			aiMinSpawnDistanceSqr	= 20000.0f;
@@ -327,7 +327,7 @@ public static class GameGlobals {
 			aiNumberOfLanes			= 2;
 		}
 		else if(Application.loadedLevelName.Contains("Endless_Straight_1LaneFreeWay_2WayTraffic")) {			
-			gameType = 1;
+			gameType = GameTypes.GAMETYPE_ENDLESS;
 			aiNumberOfCarsToSpawn	= 10;
 			bUseAIWarmup			= false;
 			aiMinSpawnDistanceSqr	= 10000.0f;
@@ -391,7 +391,7 @@ public static class GameGlobals {
 		}
 		
 		// Send event to DDNA
-		if(gameType == 3) { // Challenge/3 is challenge mode
+		if(gameType == GameTypes.GAMETYPE_MULTIPLAYER) { // Challenge mode
 			// Challenge mode sends the scene name with an "m_" prefix, so it reports separately
 			// from a normal race on the same scene.
 			DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("missionStarted", new EventBuilder().
@@ -415,9 +415,9 @@ public static class GameGlobals {
 		Utils.DebugLog("Start Race!");
 		Utils.DebugLog("*** GAME MODE: " + gameType + " ***");
 		
-		// State 1 is what PlayerReachNextCheckPointEndless checks, so checkpoints reached before
+		// INGAME is what PlayerReachNextCheckPointEndless checks, so checkpoints reached before
 		// this call add no time.
-		levelState = 1; // start race
+		levelState = GameGlobalsLevelState.INGAME; // start race
 		
 		// PlayerFinishedRace measures the race duration from this value.
 		levelStartTime = Time.time;
@@ -429,7 +429,7 @@ public static class GameGlobals {
 
 		// Only counts while the race is running. State 0 is before the start and state 2 is after
 		// the end.
-		if(levelState == 1) {
+		if(levelState == GameGlobalsLevelState.INGAME) {
 		
 			// Ad time to remaining time
 			endlessTimeWhenGameOver+= endlessIncrementTimer;		
@@ -458,14 +458,14 @@ public static class GameGlobals {
 		levelRaceDurationTime	= levelEndTime - levelStartTime;
 		
 		// Call achievement function
-		if(gameType != 3) { // We do not award achievements for completing single player race in challenge mode
+		if(gameType != GameTypes.GAMETYPE_MULTIPLAYER) { // We do not award achievements for completing single player race in challenge mode
 			Achievements.CheckAchivementCompletedSinglePlayerRace();
 		}
 				
 		// The score is the amount of seconds the race took subracted from 10 thousand
 		playerScore				= (int)(10000.0f - levelRaceDurationTime);
 		
-		levelState				= 2; // Race has ended		
+		levelState				= GameGlobalsLevelState.FINISHED; // Race has ended		
 				
 		// Send event to DDNA
 		DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("missionCompleted", new EventBuilder().
@@ -491,7 +491,7 @@ public static class GameGlobals {
 		// The score is distance travelled
 		playerScore				= Mathf.RoundToInt(1.0f + playerCar.transform.position.z - 10); // added number is to avoid zero points
 		
-		levelState				= 2; // Race has ended		
+		levelState				= GameGlobalsLevelState.FINISHED; // Race has ended		
 				
 		// Send event to DDNA
 		DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.RecordEvent("missionCompleted", new EventBuilder().

@@ -79,7 +79,7 @@ public class HallOfFame : MonoBehaviour {
 					{
 	
 						// Are we in normal time-trial game?
-						if(GameGlobals.gameType == (int)GameTypes.GAMETYPE_TIMETRIAL)
+						if(GameGlobals.gameType == GameTypes.GAMETYPE_TIMETRIAL)
 						{
 							// Time trial scores are stored as 10000 minus seconds, so a higher
 							// score is a faster time. For example 9875 gives 125 s, shown as
@@ -126,7 +126,7 @@ public class HallOfFame : MonoBehaviour {
 	{
 		// Create form to post
 		WWWForm form = new WWWForm(); 
-		if(GameGlobals.gameType == (int)GameTypes.GAMETYPE_MULTIPLAYER)
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER)
 		{
 			form.AddField("gameName", GameGlobals.gameName ); 
 		}

@@ -84,15 +84,15 @@ public class InGameGUIHandler : MonoBehaviour {
 
 		uiPanelSettings.GetComponent<InGameSettingsHandler>().UpdateInputMode();
 		
-		// gameType 3 is multiplayer. A restart is not possible there, and ping is shown instead.
-		if(GameGlobals.gameType == 3) {
+		// A restart is not possible in multiplayer, and ping is shown instead.
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
 			uiButtonRestart.isEnabled = false;
 			uiLabelPlayerPing.gameObject.SetActive(true);
 		}
 
-		// gameType 1 shows remaining seconds in the lap counter. Other modes show
+		// Endless shows remaining seconds in the lap counter. Other modes show
 		// "LAP\ncurrent/total".
-		if(GameGlobals.gameType == 1) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS) {
 			uiLabelLapCounter.text = Mathf.RoundToInt(endlessLevelTimeRemainingCounter).ToString();
 		}
 		else {
@@ -143,8 +143,8 @@ public class InGameGUIHandler : MonoBehaviour {
 			uiLabelSpeed.text = (Mathf.Abs(vehicleController.speed * 3.6f * 1.25f)).ToString("F0") + " KM/H";
 		}
 		
-		if(GameGlobals.gameType == 1) {
-			if(GameGlobals.levelState == 1) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS) {
+			if(GameGlobals.levelState == GameGlobalsLevelState.INGAME) {
 				float timeLeft = GameGlobals.endlessTimeWhenGameOver - (Time.time - GameGlobals.levelStartTime);
 				// Smooths the shown counter towards the real time left instead of jumping when a
 				// checkpoint adds time. At 60 fps it moves about 1/6 of the gap each frame.
@@ -158,19 +158,19 @@ public class InGameGUIHandler : MonoBehaviour {
 					GameGlobals.EndlessRaceOutOfTime();
 				}
 			}
-			else if(GameGlobals.levelState == 2 && !isFinishScreenActivated) {
+			else if(GameGlobals.levelState == GameGlobalsLevelState.FINISHED && !isFinishScreenActivated) {
 				uiLabelLapCompleted.text = "OUT OF TIME!";
 				tweenScaleUILapCompleted.PlayForward();
 				sendHighScore.Send();
 				Invoke("OnFinish", 3.0f);
 				// Set so the finish sequence and the high score send run once, not on every frame
-				// while levelState stays 2.
+				// while levelState stays FINISHED.
 				isFinishScreenActivated = true;
 			}
 		}
 		
-		if(GameGlobals.gameType == 3) {
-			if(GameGlobals.levelState == 2 && !isFinishScreenActivated) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
+			if(GameGlobals.levelState == GameGlobalsLevelState.FINISHED && !isFinishScreenActivated) {
 				Invoke("OnFinishMultiplayer", 3.0f);
 				uiLabelLapCompleted.text = "RACE OVER";
 				tweenScaleUILapCompleted.PlayForward();
@@ -178,14 +178,14 @@ public class InGameGUIHandler : MonoBehaviour {
 			}
 		}
 		
-		if(GameGlobals.gameType == 3) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
 			uiLabelPlayerPing.text = "PING " + PhotonNetwork.GetPing();
 		}
 
 		// Escape walks back one menu level during the race (graphics settings, then menu, then
 		// resume). After the race it only closes the hall of fame.
 		if(Input.GetKeyDown(KeyCode.Escape)) {
-			if(GameGlobals.levelState < 2) {
+			if(GameGlobals.levelState < GameGlobalsLevelState.FINISHED) {
 				if(uiPanelGraphicsSettings.gameObject.activeInHierarchy) {
 					OnGraphicsSettingsClose();
 				}
@@ -253,7 +253,7 @@ public class InGameGUIHandler : MonoBehaviour {
 		HideAllPanels();
 		uiPanelMain.gameObject.SetActive(true);
 		
-		if(GameGlobals.gameType != 3) {
+		if(GameGlobals.gameType != GameTypes.GAMETYPE_MULTIPLAYER) {
 			// Multiplayer is never paused, because the networked race keeps running for the other
 			// player.
 			Time.timeScale = 0.0f;
@@ -308,7 +308,7 @@ public class InGameGUIHandler : MonoBehaviour {
 	public void OnOpenHallOfFame() {
 		// The hall of fame replaces whichever finish panel belongs to the current mode. Closing it
 		// restores that panel.
-		if(GameGlobals.gameType == 3) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
 			uiPanelFinishedMultiplayer.gameObject.SetActive(false);
 		}
 		else {
@@ -319,7 +319,7 @@ public class InGameGUIHandler : MonoBehaviour {
 	}
 	
 	public void OnCloseHallOfFame() {
-		if(GameGlobals.gameType == 3) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
 			uiPanelFinishedMultiplayer.gameObject.SetActive(true);
 		}
 		else {
@@ -330,7 +330,7 @@ public class InGameGUIHandler : MonoBehaviour {
 
 	public void OnPassedCheckPointEndless() {
 		// The "time extended" message is only shown while the race is running.
-		if(GameGlobals.levelState == 1) {
+		if(GameGlobals.levelState == GameGlobalsLevelState.INGAME) {
 			uiLabelLapCompleted.text = "TIME EXTENDED";
 			tweenScaleUILapCompleted.ResetToBeginning();
 			tweenScaleUILapCompleted.PlayForward();
@@ -341,7 +341,7 @@ public class InGameGUIHandler : MonoBehaviour {
 		////////////////////////////////////
 		//Update number of coins to player
 		////////////////////////////////////
-		if(GameGlobals.gameType == 1) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS) {
 			// Endless mode pays one coin per reached checkpoint plus one. For example, 4
 			// checkpoints give 5 coins. Other modes always pay 10.
 			uiLabelNumberOfCoinsAwarded.text = (GameGlobals.reachedCheckPointNum + 1).ToString();
@@ -357,7 +357,7 @@ public class InGameGUIHandler : MonoBehaviour {
 		uiPanelFinished.gameObject.SetActive(true);
 		PlaySwosh();
 		
-		if(GameGlobals.gameType == 0) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_TIMETRIAL) {
 			StartCoroutine("ReportRaceLevelCompletedCo");
 
 			// playerScore holds 10000 minus the race time in seconds, so subtracting from 10000
@@ -379,7 +379,7 @@ public class InGameGUIHandler : MonoBehaviour {
 				PlayerPrefs.SetInt("BestTime_" + GameGlobals.gameAndLevelName, (int)GameGlobals.levelRaceDurationTime);
 			}
 		}
-		if(GameGlobals.gameType == 1) {
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS) {
 			StartCoroutine("ReportLevelCompletedCo");
 
 			uiLabelFinishedTime.text = "DISTANCE: " + GameGlobals.playerScore;
@@ -482,17 +482,17 @@ public class InGameGUIHandler : MonoBehaviour {
 		
 		Utils.DebugLog("OnLapCompleted() - Laps Left: " + lapsLeft);
 
-		// In multiplayer the finish screen is started from Update once levelState is 2, so only
+		// In multiplayer the finish screen is started from Update once levelState is FINISHED, so only
 		// other modes schedule OnFinish here.
 		if(lapsLeft == 0) {
-			if(GameGlobals.gameType == 3) {
+			if(GameGlobals.gameType == GameTypes.GAMETYPE_MULTIPLAYER) {
 				uiLabelLapCompleted.text = "RACE OVER";
 			}
 			else {
 				uiLabelLapCompleted.text = "FINISHED";
 			}
 
-			if(GameGlobals.gameType != 3) {
+			if(GameGlobals.gameType != GameTypes.GAMETYPE_MULTIPLAYER) {
 				Invoke("OnFinish", 3.0f);
 			}
 		}
@@ -509,10 +509,10 @@ public class InGameGUIHandler : MonoBehaviour {
 	
 	/// <summary>
 	/// Called when the lap label tween ends. The HUD is only hidden once the race is over
-	/// (levelState above 1).
+	/// (levelState above INGAME).
 	/// </summary>
 	public void OnLapFinishLabelTweenCompleted() {
-		if(GameGlobals.levelState > 1) {
+		if(GameGlobals.levelState > GameGlobalsLevelState.INGAME) {
 			uiPanelHUD.gameObject.SetActive(false);
 		}
 	}
@@ -550,11 +550,11 @@ public class InGameGUIHandler : MonoBehaviour {
 	public void OnStartStarAnimation() {
 		int starsAwarded = 0;
 		
-		if(GameGlobals.gameType == 1) {
-			starsAwarded = Levels.GetUnlockedStars(Application.loadedLevelName, GameGlobals.playerScore, 1);
+		if(GameGlobals.gameType == GameTypes.GAMETYPE_ENDLESS) {
+			starsAwarded = Levels.GetUnlockedStars(Application.loadedLevelName, GameGlobals.playerScore, GameTypes.GAMETYPE_ENDLESS);
 		}
 		else {
-			starsAwarded = Levels.GetUnlockedStars(Application.loadedLevelName, (int) GameGlobals.levelRaceDurationTime, 0);
+			starsAwarded = Levels.GetUnlockedStars(Application.loadedLevelName, (int) GameGlobals.levelRaceDurationTime, GameTypes.GAMETYPE_TIMETRIAL);
 		}
 			
 		// One second per star, matching the star sounds at 0, 1 and 2 s. For example, 3 stars show

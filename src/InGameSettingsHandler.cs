@@ -30,9 +30,9 @@ public class InGameSettingsHandler : MonoBehaviour {
 	{
 		// Cycles input modes 0, 1, 2, then wraps back to 0.
 		GameGlobals.inputMode ++;
-		if(GameGlobals.inputMode > 2)
+		if(GameGlobals.inputMode > InputMode.TOUCH)
 		{
-			GameGlobals.inputMode = 0;
+			GameGlobals.inputMode = InputMode.KEYBOARD;
 		}
 		UpdateInputMode();
 	}
@@ -62,18 +62,18 @@ public class InGameSettingsHandler : MonoBehaviour {
 		uiPanelTouch.gameObject.SetActive(false);
 		uiPanelTouchNTilt.gameObject.SetActive(false);
 		
-		if(GameGlobals.inputMode == (int)InputMode.TILT) 
+		if(GameGlobals.inputMode == InputMode.TILT) 
 		{
 			uiPanelTouchNTilt.gameObject.SetActive(true);
 			uiLabelInputMode.text = "INPUT: TILT";
 		}
-		if(GameGlobals.inputMode == (int)InputMode.TOUCH) 
+		if(GameGlobals.inputMode == InputMode.TOUCH) 
 		{
 			uiPanelTouch.gameObject.SetActive(true);
 			
 			uiLabelInputMode.text = "INPUT: TOUCH";
 		}
-		if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+		if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 		{
 			uiPanelTouch.gameObject.SetActive(false);
 			uiPanelTouchNTilt.gameObject.SetActive(false);

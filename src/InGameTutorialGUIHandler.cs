@@ -57,7 +57,7 @@ public class InGameTutorialGUIHandler : MonoBehaviour {
 		}
 		else if (tutorialIndex == 3)
 		{
-			if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+			if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 			{
 				uiLabelTutorialText.text = "Press W to accelerate";
 			}	else
@@ -78,7 +78,7 @@ public class InGameTutorialGUIHandler : MonoBehaviour {
 		}
 		else if (tutorialIndex == 4)
 		{
-			if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+			if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 			{
 				uiLabelTutorialText.text = "Great! Now press S to break";
 			}	else
@@ -104,11 +104,11 @@ public class InGameTutorialGUIHandler : MonoBehaviour {
 		}
 		else if (tutorialIndex == 6)
 		{
-			if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+			if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 			{
 				uiLabelTutorialText.text = "Cool! Now press A to steer left";
 			}	
-			else if (GameGlobals.inputMode == (int)InputMode.TOUCH) 
+			else if (GameGlobals.inputMode == InputMode.TOUCH) 
 			{
 				uiLabelTutorialText.text = "Cool! Now press    to steer left";
 				turnLeftIcon.SetActive(true);
@@ -128,11 +128,11 @@ public class InGameTutorialGUIHandler : MonoBehaviour {
 		}
 		else if (tutorialIndex == 7)
 		{
-			if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+			if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 			{
 				uiLabelTutorialText.text = "Excellent! Now press D to steer right";
 			}	
-			else if (GameGlobals.inputMode == (int)InputMode.TOUCH) 
+			else if (GameGlobals.inputMode == InputMode.TOUCH) 
 			{
 				uiLabelTutorialText.text = "Excellent! Now press    to steer right";
 				turnRightIcon.SetActive(true);
@@ -232,7 +232,7 @@ public class InGameTutorialGUIHandler : MonoBehaviour {
 		{
 			if(secondCounter > 5 && secondCounter < 7  )
 			{
-				if(GameGlobals.inputMode == (int)InputMode.KEYBOARD) 
+				if(GameGlobals.inputMode == InputMode.KEYBOARD) 
 				{
 					uiLabelTutorialText.text = "Press ESC to pause & change settings";
 				}else

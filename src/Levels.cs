@@ -79,7 +79,7 @@ public static class Levels {
 	
 	//***************************************** public static int GetUnlockedStars(string levelName, int thisRaceTime, int gameType) *****************************************
 	
-	public static int GetUnlockedStars(string levelName, int thisRaceTime = 0, int gameType = 0) {
+	public static int GetUnlockedStars(string levelName, int thisRaceTime = 0, int gameType = GameTypes.GAMETYPE_TIMETRIAL) {
 		int numberOfStarsUnlocked			= 0;
 
 		// Get timings from helper function
@@ -90,7 +90,7 @@ public static class Levels {
 		string gameAndLevelName				= GameGlobals.gameName + "_" + levelName + "_" + gameType + "_" + GetNumberOfLaps(levelName) + "_" + 0;		
 
 		// Check stars
-		if(gameType == 0) {
+		if(gameType == GameTypes.GAMETYPE_TIMETRIAL) {
 			int bestRaceTime				= PlayerPrefs.GetInt("BestTime_" + gameAndLevelName);
 			
 			// Check current race to see if it will replace record
@@ -115,7 +115,7 @@ public static class Levels {
 				numberOfStarsUnlocked = 1;
 			}
 		}
-		else if(gameType == 1) {
+		else if(gameType == GameTypes.GAMETYPE_ENDLESS) {
 			int bestRaceDist				= PlayerPrefs.GetInt("BestDist_" + gameAndLevelName);
 			
 			// Check current race to see if it will replace record
@@ -149,10 +149,10 @@ public static class Levels {
 		
 		for(int i = 0; i < levelNames.Length; i++) {
 			if(levelNames[i].Contains("Endless")) {
-				// Endless levels are detected by name, and their records use game type 1.
-				numberOfStarsTotal+= GetUnlockedStars(levelNames[i], 0, 1); // Send 1 as game mode as this is an endless level
+				// Endless levels are detected by name, and their records use the endless game type.
+				numberOfStarsTotal+= GetUnlockedStars(levelNames[i], 0, GameTypes.GAMETYPE_ENDLESS); // Send endless as game mode as this is an endless level
 			} else {
-				numberOfStarsTotal+= GetUnlockedStars(levelNames[i], 0, 0); // Send 0 as game mode as this is a regular (race) level
+				numberOfStarsTotal+= GetUnlockedStars(levelNames[i], 0, GameTypes.GAMETYPE_TIMETRIAL); // Send time trial as game mode as this is a regular (race) level
 			}
 		}
 

@@ -247,7 +247,7 @@ public class MainMenuGUIHandler : MonoBehaviour {
 		// Ads are turned on after HideAllPanels, because that call hides them.
 		GoogleAdsHandler.ShowAds();
 		OSCommunication.FireShowAds();
-		GameGlobals.gameType = 3;
+		GameGlobals.gameType = GameTypes.GAMETYPE_MULTIPLAYER;
 	}
 
 	/// <summary>
@@ -275,7 +275,7 @@ public class MainMenuGUIHandler : MonoBehaviour {
 	public void OnSelectLevelOpen() {
 		HideAllPanels ();
 		uiLabelMainPanelHeader.text = "Select level & type";
-		GameGlobals.gameType = 0;
+		GameGlobals.gameType = GameTypes.GAMETYPE_TIMETRIAL;
 		uiPanelSelectLevel.gameObject.SetActive(true);
 	}
 

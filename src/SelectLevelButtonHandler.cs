@@ -85,9 +85,9 @@ public class SelectLevelButtonHandler : MonoBehaviour {
 
 				int unlockedStars=0;
 				if (levelName.Contains ("Endless")) {
-					// Endless levels read their stars with extra arguments 0 and 1. Other levels
+					// Endless levels read their stars with the endless game type. Other levels
 					// use the default call.
-					unlockedStars = Levels.GetUnlockedStars (levelName,0,1);
+					unlockedStars = Levels.GetUnlockedStars (levelName,0,GameTypes.GAMETYPE_ENDLESS);
 				} else {
 					unlockedStars = Levels.GetUnlockedStars (levelName); 
 				}
@@ -131,7 +131,7 @@ public class SelectLevelButtonHandler : MonoBehaviour {
 		//choose what type of game will be played
 
 		if (levelName.Contains("Endless")) {
-			GameGlobals.gameType=1;
+			GameGlobals.gameType=GameTypes.GAMETYPE_ENDLESS;
 		} 
 
 		GameGlobals.LoadScene (levelName);

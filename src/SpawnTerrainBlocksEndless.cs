@@ -14,7 +14,7 @@ public class SpawnTerrainBlocksEndless : MonoBehaviour {
 		
 	void Start()
 	{
-		if (GameGlobals.gameType != 1)
+		if (GameGlobals.gameType != GameTypes.GAMETYPE_ENDLESS)
 		{
 			Utils.DebugLog("GameMode: " + GameGlobals.gameType + " will not use AI cars endless cars, destroying this!");
 			Destroy(this);
