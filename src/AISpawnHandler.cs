@@ -30,7 +30,7 @@ public class AISpawnHandler : MonoBehaviour {
 
         // Seeds from the millisecond part of the clock only, so there are just 1000 possible
         // seeds.
-        UnityEngine.Random.seed = (int)(DateTime.Now.Millisecond);
+        UnityEngine.Random.seed = DateTime.Now.Millisecond;
         if(GameGlobals.gameType != GameTypes.GAMETYPE_TIMETRIAL)
         {
             Utils.DebugLog("GameMode: "+ GameGlobals.gameType + " will not use AI cars, destroying AISpawnHander");
@@ -123,15 +123,11 @@ public class AISpawnHandler : MonoBehaviour {
             minDistance = 15.0f * 15.0f;
         }
 
-        bool forwardsDirection = true;
-
-        forwardsDirection = true;
-        
             int randomPathToUse = UnityEngine.Random.Range(0, numberOfAIPaths);
 
             // The integer Range excludes its upper bound, so the start is index 1 to Length - 1,
             // and point 0 is never a start.
-            int startPoint = (int)(Mathf.Floor(UnityEngine.Random.Range(1, wayPoints[randomPathToUse].Length)));
+            int startPoint = UnityEngine.Random.Range(1, wayPoints[randomPathToUse].Length);
         
         Vector3 fromPlayerToPathPoint = playerGameObject.transform.position - wayPoints[randomPathToUse][startPoint].position;
         

@@ -96,9 +96,6 @@ public class AISpawnHandlerEndless : MonoBehaviour {
 
         bool forwardsDirection = true;
 
-        
-
-        forwardsDirection = true;
         foreach (GameObject obj in aiCarPool)
         {
             if (obj.tag == "AICar_Available")
@@ -176,15 +173,15 @@ public class AISpawnHandlerEndless : MonoBehaviour {
         {
             if(aiCarPool[i].tag == "AICar")
             {
-                // These are absolute gaps, not squares. A spot is blocked when an active car is
-                // under 10 units away on z and under 3 on x.
-                float deltaZPositionSqr = Mathf.Abs(requestedSpawnPosition.z - aiCarPool[i].transform.position.z);
+                // A spot is blocked when an active car is under 10 units away on z and under 3
+                // on x.
+                float deltaZPosition = Mathf.Abs(requestedSpawnPosition.z - aiCarPool[i].transform.position.z);
 
-                if (deltaZPositionSqr < 10.0f)
+                if (deltaZPosition < 10.0f)
                 {
-                    float deltaXPositionSqr = Mathf.Abs(requestedSpawnPosition.x - aiCarPool[i].transform.position.x);
+                    float deltaXPosition = Mathf.Abs(requestedSpawnPosition.x - aiCarPool[i].transform.position.x);
 
-                    if(deltaXPositionSqr < 3.0f)
+                    if(deltaXPosition < 3.0f)
                     { 
                         okToSpawn = false;
                         break;

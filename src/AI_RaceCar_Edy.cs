@@ -213,7 +213,7 @@ public class AI_RaceCar_Edy : MonoBehaviour
         GameGlobals.aiRandomCounter++;
         UnityEngine.Random.seed = (int)Time.unscaledTime + GameGlobals.aiRandomCounter;
 
-        aiDesiredSpeed = UnityEngine.Random.Range(GameGlobals.aiRaceRandomSpeedMin, GameGlobals.aiRaceRandomSpeedMax); ;
+        aiDesiredSpeed = UnityEngine.Random.Range(GameGlobals.aiRaceRandomSpeedMin, GameGlobals.aiRaceRandomSpeedMax);
 
         // Without a random lane, the lane set in the Inspector is kept.
         if (useRandomStartLane)

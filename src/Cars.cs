@@ -147,10 +147,7 @@ public static class Cars
 	// Returns the number of cars the user need to unlock in order to have a full collection. Cars already unlocked are not included
 	public static int GetNumberOfCarsUnlocksLeft()
 	{
-		int numberOfCarsUnlocksLeft = 0;
 		// Example: 5 unlockable minus 2 unlocked gives 3.
-		numberOfCarsUnlocksLeft = numberOfUnlockableCars - GetNumberOfCarsUnlocked();
-		
-		return numberOfCarsUnlocksLeft;
+		return numberOfUnlockableCars - GetNumberOfCarsUnlocked();
 	}
 }

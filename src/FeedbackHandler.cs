@@ -5,7 +5,7 @@ public class FeedbackHandler
 	public static bool SendFeedback(string text)
 	{
 		// Null or empty text is sent unescaped; other text is URL-escaped.
-		string UrlString = "http://www.feedback.example/" + "API_SetFeedback.aspx?GameName=" + "TrafficRace3D2_" + Application.platform + "&Name=na&Email=na&Feedback=" + (string.IsNullOrEmpty(text) ? text : WWW.EscapeURL(text)) + "&PlayerUniqueId=" + PlayerPrefs.GetString("playerUniqueID").ToString() + "&NumberOfTimesPlayed=" + PlayerPrefs.GetInt("numberOfTimesPlayed").ToString() + "&FreeVersion=" + (1).ToString() + "&HackingThis=IsNotVeryHardSoWhyTry";
+		string UrlString = "http://www.feedback.example/" + "API_SetFeedback.aspx?GameName=" + "TrafficRace3D2_" + Application.platform + "&Name=na&Email=na&Feedback=" + (string.IsNullOrEmpty(text) ? text : WWW.EscapeURL(text)) + "&PlayerUniqueId=" + PlayerPrefs.GetString("playerUniqueID") + "&NumberOfTimesPlayed=" + PlayerPrefs.GetInt("numberOfTimesPlayed").ToString() + "&FreeVersion=" + (1).ToString() + "&HackingThis=IsNotVeryHardSoWhyTry";
 
 		WWW www = new WWW(UrlString);
 		

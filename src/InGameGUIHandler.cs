@@ -362,7 +362,7 @@ public class InGameGUIHandler : MonoBehaviour {
 
 			// playerScore holds 10000 minus the race time in seconds, so subtracting from 10000
 			// gives the time back. For example, a score of 9880 is 120 s and shows "TIME: 02:00".
-			int invertedTime = 10000 - int.Parse(GameGlobals.playerScore.ToString());
+			int invertedTime = 10000 - GameGlobals.playerScore;
 			uiLabelFinishedTime.text = "TIME: " + (invertedTime/60).ToString("00") + ":" + (invertedTime%60).ToString("00");
 			Utils.DebugLog("Time Label:BestTime_" + GameGlobals.gameAndLevelName);
 			Utils.DebugLog("Best time stored time:" + PlayerPrefs.GetInt("BestTime_" + GameGlobals.gameAndLevelName));
@@ -434,7 +434,7 @@ public class InGameGUIHandler : MonoBehaviour {
 
 			// Same inverted score as the single-player finish: 10000 minus playerScore gives
 			// seconds, split into mm:ss.
-			int invertedTime = 10000 - int.Parse(GameGlobals.playerScore.ToString());
+			int invertedTime = 10000 - GameGlobals.playerScore;
 			uiLabelFinishedTime_Multiplayer.text = "TIME: " + (invertedTime/60).ToString("00") + ":" + (invertedTime%60).ToString("00");
 
 			if(PlayerPrefs.HasKey("BestTime_" + GameGlobals.gameAndLevelName)) {

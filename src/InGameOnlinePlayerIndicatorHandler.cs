@@ -72,8 +72,7 @@ public class InGameOnlinePlayerIndicatorHandler : MonoBehaviour {
 				base.GetComponentInChildren<UILabel>().text = playerName;
 				
 				UISprite uiSpriteFlag = base.GetComponentInChildren<UISprite>();
-				string countryCodeLower = countryCode;
-				countryCodeLower = countryCodeLower.ToLower();
+				string countryCodeLower = countryCode.ToLower();
 				// Falls back to the "se" flag when the atlas has no sprite for the lowercased
 				// country code.
 				if(uiSpriteFlag.atlas.GetSprite(countryCodeLower) != null)

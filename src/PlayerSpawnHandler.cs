@@ -89,7 +89,7 @@ public class PlayerSpawnHandler : MonoBehaviour
 
 				
 			}
-			playerCarObject=(GameObject)PhotonNetwork.Instantiate(GetCarResourceName(), spawnPosition, transform.rotation, 0);
+			playerCarObject=PhotonNetwork.Instantiate(GetCarResourceName(), spawnPosition, transform.rotation, 0);
 			if(Extensions.GetPhotonView(playerCarObject).isMine)
 			{
 				GameGlobals.playerCar = playerCarObject;

@@ -128,11 +128,9 @@ public static class Utils
 			"Tex Dinoco", "Chick Hicks", "Hicks", "Mater", "Sally", "Doc", "Sheriff", "Luigi", "Guido", "Ramone", "Flo", "Fillmore",
 			"Sarge", "Lizzie", "Red", "Stanley", "Bessie", "Mia", "Finn McMissile", "Holley Shiftwell", "Theodorius", "Siddeley", 
 			"Stephenson", "Leland Turbo", "Sir Axlerod", "Professor", "Ivan"};
-		string randomName = string.Empty;
 		// Random.Range with int arguments excludes the maximum, so every index is valid; duplicate
 		// entries make those names likelier.
-		randomName = fancyNames[UnityEngine.Random.Range(0, fancyNames.Length)];
-		return randomName;
+		return fancyNames[UnityEngine.Random.Range(0, fancyNames.Length)];
 	}
 
 	public static Color HexToColor(string hex)

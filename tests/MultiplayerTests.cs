@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: two players meet in the lobby, see the VS screen, race and get the result, through the relay (in-process).
+// Two players meet in the lobby, see the VS screen, race and get the result, through the relay (in-process).
 // One player is this process through the example's scenes; the other speaks the relay's protocol over its own socket.
 public class MultiplayerTests : IDisposable {
 	PhotonRelayServer relay;

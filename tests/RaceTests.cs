@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: level select, loading screen, a race to its finish screen, the in-game menus, driving and the tutorial.
+// Level select, loading screen, a race to its finish screen, the in-game menus, driving and the tutorial.
 public class RaceTests {
 	const string TutorialBest = "BestTime_TrafficRace3D2_Tutorial_City_0_2_0";
 

@@ -221,16 +221,14 @@ namespace EVP
                             testLeftInput = Mathf.MoveTowards(testLeftInput, -1, Time.deltaTime * 1.25f);
 
                             steerInput = Mathf.Pow(testLeftInput, 2);
-                            steerInput *= 1f;
-                            steerInput *= -1;
+                                steerInput *= -1;
                         }
                         else if(Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow))
                         {
                             testRightInput = Mathf.MoveTowards(testRightInput, 1, Time.deltaTime * 1.25f);
 
                             steerInput = Mathf.Pow(testRightInput, 2);
-                            steerInput *= 1f;
-                        }
+                            }
                         else
                         {
                             testLeftInput = 0;
